@@ -1,0 +1,203 @@
+using System;
+using Boo.Lang.Runtime;
+using UnityEngine;
+
+[Serializable]
+public class machinegun_sys : MonoBehaviour
+{
+	public int machinegun_damage;
+
+	public float machinegun_coolspeed;
+
+	public float machinegun_overheat_max;
+
+	public float machinegun_dis;
+
+	public string playername;
+
+	public float machinegun_overheat_count;
+
+	public float fire_time;
+
+	public GameObject[] weapon_fire;
+
+	private GameObject[] weapon_effect;
+
+	private float next_shoot;
+
+	public bool machinegun_overheat;
+
+	private float machinegun_p_energy;
+
+	public bool net_ismine;
+
+	public virtual void Start()
+	{
+		machinegun_dis = (float)0x82;
+		machinegun_overheat_count = (float)0;
+		machinegun_overheat = false;
+		fire_time = (float)0;
+		next_shoot = (float)0;
+		weapon_fire = new GameObject[transform.childCount];
+		weapon_effect = new GameObject[transform.childCount];
+		int i = 0;
+		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(transform);
+		while (enumerator.MoveNext())
+		{
+			Transform child = (Transform)RuntimeServices.Coerce(enumerator.Current, typeof(Transform));
+			weapon_fire[i] = child.gameObject;
+			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, child);
+			System.Collections.IEnumerator enumerator2 = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(weapon_fire[i].transform);
+			while (enumerator2.MoveNext())
+			{
+				Transform effect = (Transform)RuntimeServices.Coerce(enumerator2.Current, typeof(Transform));
+				weapon_effect[i] = effect.gameObject;
+				UnityScript.Lang.UnityRuntimeServices.Update(enumerator2, effect);
+				weapon_effect[i].renderer.enabled = false;
+			}
+			i++;
+		}
+	}
+
+	public virtual void Update()
+	{
+		if (fire_time > (float)0)
+		{
+			fire_time -= Time.deltaTime;
+			if (next_shoot <= (float)0 && !machinegun_overheat)
+			{
+				gun_fire();
+				machinegun_overheat_count += 0.2f;
+			}
+			if (!machinegun_overheat)
+			{
+				if (!audio.enabled)
+				{
+					audio.enabled = true;
+				}
+			}
+			else
+			{
+				if (audio.enabled)
+				{
+					audio.enabled = false;
+				}
+			}
+		}
+		else
+		{
+			if (audio.enabled)
+			{
+				audio.enabled = false;
+			}
+		}
+		if (machinegun_overheat_count > (float)0)
+		{
+			if (machinegun_overheat_count >= machinegun_overheat_max)
+			{
+				machinegun_overheat = true;
+			}
+			machinegun_overheat_count -= Time.deltaTime * machinegun_coolspeed;
+		}
+		else
+		{
+			if (machinegun_overheat)
+			{
+				machinegun_overheat = false;
+			}
+		}
+		if (next_shoot > (float)0)
+		{
+			next_shoot -= Time.deltaTime;
+		}
+		int i = 0;
+		while (i < UnityScript.Lang.Extensions.get_length(weapon_fire))
+		{
+			if (fire_time > (float)0 && !machinegun_overheat)
+			{
+				if (!weapon_fire[i].particleEmitter.emit)
+				{
+					weapon_fire[i].particleEmitter.emit = true;
+				}
+				if (weapon_effect[i].renderer.enabled)
+				{
+					weapon_effect[i].renderer.enabled = false;
+				}
+				else
+				{
+					weapon_effect[i].renderer.enabled = true;
+				}
+				int angle = UnityEngine.Random.Range(0, 360);
+				Vector3 localEulerAngles = weapon_fire[i].transform.localEulerAngles;
+				localEulerAngles.z = (float)angle;
+				weapon_fire[i].transform.localEulerAngles = localEulerAngles;
+			}
+			else
+			{
+				if (weapon_fire[i].particleEmitter.emit)
+				{
+					weapon_fire[i].particleEmitter.emit = false;
+				}
+				if (weapon_effect[i].renderer.enabled)
+				{
+					weapon_effect[i].renderer.enabled = false;
+				}
+			}
+			i++;
+		}
+	}
+
+	public virtual void gun_fire()
+	{
+		machinegun_p_energy = (float)1;
+		int i = 0;
+		while (i < UnityScript.Lang.Extensions.get_length(weapon_fire))
+		{
+			RaycastHit raycastHit = default(RaycastHit);
+			Physics.Raycast(weapon_fire[i].transform.position, transform.forward, out raycastHit, machinegun_dis);
+			if (raycastHit.collider)
+			{
+				if (raycastHit.collider.tag == "Player" && !(raycastHit.transform.root == transform.root) && net_ismine)
+				{
+					StartCoroutine(attack_enemy(raycastHit.distance, raycastHit.collider.gameObject));
+				}
+				weapon_fire[i].particleEmitter.minEnergy = raycastHit.distance / (float)0x15e;
+				weapon_fire[i].particleEmitter.maxEnergy = raycastHit.distance / (float)0x15e;
+				weapon_fire[i].particleEmitter.minEmission = (float)0x960 / raycastHit.distance;
+				weapon_fire[i].particleEmitter.maxEmission = (float)0x960 / raycastHit.distance;
+			}
+			else
+			{
+				if (weapon_fire[i].particleEmitter.minEnergy != machinegun_p_energy)
+				{
+					weapon_fire[i].particleEmitter.minEnergy = machinegun_p_energy;
+					weapon_fire[i].particleEmitter.maxEnergy = machinegun_p_energy;
+					weapon_fire[i].particleEmitter.minEmission = (float)8;
+					weapon_fire[i].particleEmitter.maxEmission = (float)8;
+				}
+			}
+			i++;
+		}
+		next_shoot = 0.1f;
+	}
+
+	public virtual System.Collections.IEnumerator attack_enemy(float dis, GameObject enemy)
+	{
+		float destroy_time;
+		destroy_time = (float)0;
+		destroy_time = dis / (float)300;
+		yield return new WaitForSeconds(destroy_time);
+		plane_info plane_info = null;
+		plane_info = (plane_info)enemy.GetComponent("plane_info");
+		plane_info.gotdamage(machinegun_damage, playername, 0);
+		if (uLink.Network.peerType != uLink.NetworkPeerType.Disconnected)
+		{
+			((uLink.NetworkView)enemy.GetComponent(typeof(uLink.NetworkView))).RPC("gotdamage", uLink.RPCMode.Others, new object[3]
+			{
+				machinegun_damage,
+				playername,
+				0
+			});
+		}
+	}
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityScript.Lang;
+using Boo.Lang;
+using uLink;
+
+[Serializable]
+public class loading : MonoBehaviour
+{
+    [NonSerialized]
+    public static string levelname;
+
+    public loading()
+    {
+    }
+
+    public IEnumerator Start()
+    {
+        AudioListener.volume = (float) 1;
+        yield return new WaitForSeconds(2f);
+        Application.LoadLevel(levelname);
+    }
+
+    public virtual void Main()
+    {
+    }
+}

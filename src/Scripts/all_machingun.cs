@@ -1,0 +1,65 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class all_machingun : MonoBehaviour {
+  public GameObject [] all_weapon_fire;
+  public GameObject [] all_weapon_effect;
+  public float next_time;
+  
+  public virtual void Start () {
+    all_weapon_fire = new GameObject[((Transform)transform).childCount];
+    all_weapon_effect = new GameObject[((Transform)transform).childCount];
+    int i = 0;
+    foreach (Transform machine_fire  in  (Transform)transform) {
+      all_weapon_fire[i] = ((Component)machine_fire).gameObject;
+      foreach (Transform effect  in  all_weapon_fire[i].transform) {
+        all_weapon_effect[i] = ((Component)effect).gameObject;
+        all_weapon_effect[i].renderer.enabled = false;
+      }
+      i++;
+       
+    }  
+   
+  }
+  
+  public virtual void Update () {
+    if (Time.time-next_time > 0.075) {
+      int i = 0;
+      while (i < all_weapon_effect.Length) {
+        if (all_weapon_fire[i].particleEmitter.emit) {
+          int roll_angle = UnityEngine.Random.Range(0,360);
+          Vector3 r = all_weapon_fire[i].transform.localEulerAngles;
+          r.z = roll_angle;
+          all_weapon_fire[i].transform.localEulerAngles = r;
+          if (all_weapon_effect[i].renderer.enabled) {
+            all_weapon_effect[i].renderer.enabled = false;
+          }else {
+            all_weapon_effect[i].renderer.enabled = true;
+          }}else if (all_weapon_effect[i].renderer.enabled) {
+          all_weapon_effect[i].renderer.enabled = false;
+        }
+        next_time = Time.time;
+        i++;
+         
+      }  
+    }  
+     
+  }
+  
+  public virtual void  random_fire () {
+    foreach (GameObject g2  in  all_weapon_fire) {
+      if (UnityEngine.Random.value > 0.8) {
+        g2.particleEmitter.emit = true;
+      }else {
+        g2.particleEmitter.emit = false;
+      }
+    }
+     
+     
+  }
+  
+  public virtual void Main () {
+    InvokeRepeating("random_fire", 10, 0.5f);
+  }
+}

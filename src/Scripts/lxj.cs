@@ -1,0 +1,20 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public class lxj : MonoBehaviour {
+  
+  public virtual void Start () {
+  }
+  
+  public virtual void Update () {
+    float r = ((Component)this).transform.localEulerAngles.y+Time.deltaTime*5000;
+    Vector3 r2 = ((Component)this).transform.localEulerAngles;
+    r2.y = r;
+    ((Component)this).transform.localEulerAngles = r2;
+  }
+  
+  public virtual void Main () {
+    
+  }
+}
