@@ -30,6 +30,8 @@ public class network_manager : MonoBehaviour {
 		
 		if ( uLink.Network.peerType == uLink.NetworkPeerType.Disconnected ){
 		
+			StartCoroutine(cost_coin());
+
 			yield return new WaitForSeconds(1.5f);
 
 			Application.LoadLevel("loading");
@@ -58,6 +60,8 @@ public class network_manager : MonoBehaviour {
 		
 		if ( uLink.Network.peerType == uLink.NetworkPeerType.Disconnected ){
 			
+			StartCoroutine(cost_coin());
+
 			bool useNAT = !uLink.Network.HavePublicAddress();
 
 			if ( user_data.game_type == "onevone") uLink.Network.InitializeServer(1, listenPort, useNAT);

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class camera_top_sys : MonoBehaviour {
+
+	public int phase;
+
+}
