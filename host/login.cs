@@ -30,7 +30,11 @@ public class login : MonoBehaviour
 		user_data.user_id = int.Parse(answer[0]);
 		user_data.user_last_login = answer[1];
 		if (!GameObject.Find("check_relogin"))
-			new GameObject("check_relogin").AddComponent<check_relogin>().download_url = download_url;
+		{
+			GameObject relogin = new GameObject("check_relogin");
+			relogin.AddComponent<check_relogin>().download_url = download_url;
+			DontDestroyOnLoad(relogin);
+		}
 		Application.LoadLevel("main");
 	}
 }

@@ -19,7 +19,7 @@ public class game : IDisposable
 	{
 		// server_ui sets the master port it was built for
 		master_port = 23466;
-		try { new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, master_port).Start(); }
+		try { var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, master_port); probe.Start(); probe.Stop(); }
 		catch (Exception) { master_port = game_server.server.free_port(); }
 		server = game_server.server.start(game_server.server.free_port(), master_port);
 		foreach (FieldInfo f in typeof(user_data).GetFields(BindingFlags.Public | BindingFlags.Static)) user_defaults[f] = f.GetValue(null);
