@@ -73,6 +73,7 @@ public static class Program
 				Input.press("mouse 0");
 				Engine.Step(0.02f);
 				Input.release("mouse 0");
+				Engine.Step(0.02f);
 				break;
 			case "show":
 				foreach (GameObject g in Engine.scene.Where(g => g.activeInHierarchy && (arg == null || g.name.Contains(arg))))

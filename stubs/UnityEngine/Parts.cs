@@ -263,6 +263,8 @@ namespace UnityEngine
 		public static void release(string key) { if (held.Remove(key)) up.Add(key); }
 		public static void touch(Vector2 p, TouchPhase phase)
 		{
+			mousePosition = p;
+			if (phase == TouchPhase.Began) press("mouse 0"); else if (phase >= TouchPhase.Ended) release("mouse 0");
 			if (phase == TouchPhase.Began) { touch_list.Add(new Touch { fingerId = next_finger++, position = p, phase = phase }); return; }
 			if (touch_list.Count == 0) return;
 			int i = Enumerable.Range(0, touch_list.Count).OrderBy(j => (touch_list[j].position - p).magnitude).First();

@@ -47,6 +47,7 @@ public class mainbar_ui : MonoBehaviour
 		if (plane_ready && player_ready && !hangar_shown)
 		{
 			hangar_shown = true;
+			mask_effect.bright();
 			airfield_ui.cur_plane_id = player_ui.user_cur_plane;
 			airfield_plane_manager.change_plane(airfield_ui.cur_plane_id);
 			airfield_ui.refresh_data();
