@@ -92,7 +92,7 @@ namespace UnityEngine
 			}
 			set { this = Euler(value); }
 		}
-		static float wrap(float a) { a %= 360; if (a < 0) a += 360; if (a >= 359.9999f || a == 0) a = 0; return a; }
+		static float wrap(float a) { a = (float)Math.Round(a % 360, 3); if (a < 0) a += 360; if (a >= 359.9999f || a == 0) a = 0; return a; }
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
 		{

@@ -1,0 +1,126 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class online_tests : game
+{
+	// the second game: the host program as a user runs it, with typed commands
+	public static Process second(string user, string commands)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll") + " login --user " + user)
+		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		start.Environment["GAME_SERVER_URL"] = user_data.server_url;
+		start.Environment["PLAYERPREFS_FILE"] = Path.GetTempFileName();
+		Process p = Process.Start(start);
+		p.StandardInput.Write(commands);
+		p.StandardInput.Close();
+		return p;
+	}
+
+	// steps this game in real time until the condition holds
+	public static bool until(Func<bool> done, float seconds)
+	{
+		for (float t = 0; t < seconds; t += 0.05f)
+		{
+			if (done()) return true;
+			Engine.Step(0.05f);
+			Thread.Sleep(50);
+		}
+		return done();
+	}
+
+	public static void host(string user, string mode)
+	{
+		sign_in(user);
+		run(3);
+		command("click button_" + mode);
+		command("click button_host");
+		Assert.True(until(() => level == "back01", 6));
+	}
+
+	public static string join(string mode, string then)
+	{
+		return "wait 4\nclick button_" + mode + "\nwait 0.3\nclick server_refresh\nwait 3\nclick button_server0\n" + then;
+	}
+
+	public static GameObject[] planes(bool mine)
+	{
+		return GameObject.FindGameObjectsWithTag("Player").Concat(GameObject.FindGameObjectsWithTag("dead_plane"))
+			.Where(p => p.GetComponent<uLink.NetworkView>().isMine == mine).ToArray();
+	}
+
+	// this game's machine gun hits the other game's plane until it is shot down there and counted here
+	public static void shoot_down(score_manager scores, string killer, int kills)
+	{
+		Assert.True(until(() => planes(false).Length == 1 && planes(false)[0].tag == "Player", 20));
+		machinegun_sys gun = planes(true)[0].GetComponentInChildren<machinegun_sys>();
+		Func<bool> counted = () => scores.kill_all[Array.IndexOf(scores.id_all, killer)] == kills;
+		for (int shots = 0; shots < 5 && !counted(); shots++)
+		{
+			for (int i = 0; i < 60; i++) gun.StartCoroutine(gun.attack_enemy(0, planes(false)[0]));
+			until(counted, 3);
+		}
+		Assert.True(counted());
+	}
+
+	[Fact]
+	public void deathmatch_host_join_fight_sync_fee_and_leave()
+	{
+		host("olga", "deathmatch");
+		Process b = second("pete", join("deathmatch", "wait 24\npress i\nwait 1\nshow (Clone)\nshow kill_text\nquit\n"));
+		var output = b.StandardOutput.ReadToEndAsync();
+		Assert.True(until(() => planes(true).Length == 1 && planes(false).Length == 1, 30));
+		score_manager scores = GameObject.FindWithTag("score_manager").GetComponent<score_manager>();
+		Assert.True(until(() => scores.id_all.Contains("pete") && scores.id_all.Contains("olga"), 5));
+		Vector3 seen = planes(false)[0].transform.position;
+		until(() => false, 1);
+		Assert.NotEqual(seen, planes(false)[0].transform.position);
+		shoot_down(scores, "olga", 1);
+		Assert.Equal(1, scores.dead_all[Array.IndexOf(scores.id_all, "pete")]);
+		Assert.True(until(() => b.HasExited, 40));
+		Assert.Equal(2, output.Result.Split('\n').Count(l => l.StartsWith("plane")));
+		Assert.Contains("\"KILL:\n1\n0\"", output.Result.Replace("\n0\n1\"", "\n1\n0\""));
+		Assert.True(until(() => find<in_game_ui>("in_game").info_text_mesh.Any(t => t.text == "pete LEAVED GAME!."), 10));
+		Assert.True(server.users["pete"].coins < 5000);
+		Assert.True(until(() => server.users["olga"].coins < 5000, 10));
+	}
+
+	[Fact]
+	public void onevone_ends_at_three_kills_with_the_winner_rewarded_in_both_games()
+	{
+		host("rita", "onevone");
+		Process b = second("sam", join("onevone", "wait 70\nquit\n"));
+		var output = b.StandardOutput.ReadToEndAsync();
+		Assert.True(until(() => planes(true).Length == 1 && planes(false).Length == 1, 30));
+		score_manager scores = GameObject.FindWithTag("score_manager").GetComponent<score_manager>();
+		Assert.True(until(() => scores.id_all.Contains("sam"), 5));
+		int coins = server.users["rita"].coins, exp = server.users["rita"].exp;
+		for (int k = 1; k <= 3; k++) shoot_down(scores, "rita", k);
+		Assert.True(until(() => find<in_game_ui>("in_game").final_text.text == "YOU WIN !", 5));
+		Assert.True(until(() => server.users["rita"].exp > exp, 5));
+		Assert.True(server.users["rita"].coins > coins - 100);
+		Assert.True(until(() => server.users["sam"].exp > 0, 20));
+	}
+}
+
+public class team_online_tests : game
+{
+	[Fact]
+	public void teamfight_puts_the_joiner_in_the_other_group_and_counts_its_team_down()
+	{
+		online_tests.host("tina", "teamfight");
+		Process b = online_tests.second("ugo", online_tests.join("teamfight", "wait 30\nquit\n"));
+		Assert.True(online_tests.until(() => online_tests.planes(false).Length == 1, 30));
+		score_manager scores = GameObject.FindWithTag("score_manager").GetComponent<score_manager>();
+		Assert.True(online_tests.until(() => scores.id_all.Contains("ugo"), 5));
+		Assert.Equal("grounp01", scores.grounp_name_all[System.Array.IndexOf(scores.id_all, "ugo")]);
+		online_tests.shoot_down(scores, "tina", 1);
+		Assert.Equal(12, scores.team_green);
+		Assert.Equal(11, scores.team_red);
+		b.Kill();
+	}
+}
