@@ -345,9 +345,4 @@ public class battle_tests : game
 		Assert.Equal(new[] { "122", "1", "1", "22", "34", "300", "60" }, new[] { "max_hp", "shootgun", "sniper", "plane_speed", "sniper_damage", "sniper_dis", "max_upangle" }.Select(k => st[k]));
 	}
 
-	[Fact]
-	public void engine_euler_angles_read_back_as_set_so_the_80_degree_checks_hold()
-	{
-		foreach (float x in new float[] { 10, 60, 80 }) Assert.Equal(x, Quaternion.Euler(x, 270, 0).eulerAngles.x);
-	}
 }

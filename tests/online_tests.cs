@@ -124,3 +124,58 @@ public class team_online_tests : game
 		b.Kill();
 	}
 }
+
+public class ending_tests : game
+{
+	// joins the first game of the mode in the server list, as a user clicks it
+	static void join_from_list(string user, string mode)
+	{
+		sign_in(user);
+		run(3);
+		command("click button_" + mode);
+		command("click server_refresh");
+		run(0.6f);
+		uLink.MasterServer.port = master_port;
+		Assert.True(online_tests.until(() => GameObject.Find("button_server0"), 10));
+		command("click button_server0");
+	}
+
+	[Fact]
+	public void pausing_with_others_present_ends_as_deserter_and_goes_back_to_main()
+	{
+		online_tests.host("vera", "deathmatch");
+		run(5);
+		command("pause");
+		run(1.1f);
+		Assert.Equal("DESERTER!", find<in_game_ui>("in_game").final_text.text);
+		run(11);
+		Assert.Equal("main", loading.levelname);
+	}
+
+	[Fact]
+	public void a_host_that_is_gone_fails_to_connect_and_quits()
+	{
+		server.hosts.Clear();
+		server.hosts.Add(new game_server.host_entry { type = "deathmatch", name = "gone", comment = "0", ip = "127.0.0.1", port = game_server.server.free_port(), connected = 1, limit = 8 });
+		join_from_list("walt", "deathmatch");
+		run(4);
+		Assert.Equal("back01", level);
+		Assert.Contains(find<in_game_ui>("in_game").info_text_mesh, t => t.text == "FAILED TO CONNECT!");
+		run(5);
+		Assert.Equal("main", loading.levelname);
+		server.hosts.Clear();
+	}
+
+	[Fact]
+	public void a_lost_server_ends_the_battle_with_the_final_score_and_its_reward()
+	{
+		server.hosts.Clear();
+		Process a = online_tests.second("xena", "wait 4\nclick button_deathmatch\nwait 0.3\nclick button_host\nwait 25\nquit\n");
+		Assert.True(online_tests.until(() => server.hosts.Count == 1, 20));
+		join_from_list("yuri", "deathmatch");
+		Assert.True(online_tests.until(() => online_tests.planes(true).Length == 1, 20));
+		Assert.True(online_tests.until(() => find<in_game_ui>("in_game").final_text.text == "BATTLE ENDED !", 30));
+		Assert.True(online_tests.until(() => server.users["yuri"].exp > 0, 5));
+		a.WaitForExit();
+	}
+}
