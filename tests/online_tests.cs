@@ -2,25 +2,13 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
 public class online_tests : game
 {
-	// the second game: the host program as a user runs it, with typed commands
-	public static Process second(string user, string commands)
-	{
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll") + " login --user " + user)
-		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-		start.Environment["GAME_SERVER_URL"] = user_data.server_url;
-		start.Environment["PLAYERPREFS_FILE"] = Path.GetTempFileName();
-		Process p = Process.Start(start);
-		p.StandardInput.Write(commands);
-		p.StandardInput.Close();
-		return p;
-	}
-
 	// steps this game in real time until the condition holds
 	public static bool until(Func<bool> done, float seconds)
 	{
@@ -33,8 +21,10 @@ public class online_tests : game
 		return done();
 	}
 
+	// hosts the only game in the master server's list
 	public static void host(string user, string mode)
 	{
+		server.hosts.Clear();
 		sign_in(user);
 		run(3);
 		command("click button_" + mode);
@@ -42,9 +32,14 @@ public class online_tests : game
 		Assert.True(until(() => level == "back01", 6));
 	}
 
-	public static string join(string mode, string then)
+	public static second_game join(string user, string mode, string then)
 	{
-		return "wait 4\nclick button_" + mode + "\nwait 0.3\nclick server_refresh\nwait 3\nclick button_server0\n" + then;
+		second_game b = new second_game(user);
+		b.click("button_" + mode);
+		b.click("server_refresh");
+		b.click("button_server0");
+		b.send(then);
+		return b;
 	}
 
 	public static GameObject[] planes(bool mine)
@@ -71,9 +66,8 @@ public class online_tests : game
 	public void deathmatch_host_join_fight_sync_fee_and_leave()
 	{
 		host("olga", "deathmatch");
-		Process b = second("pete", join("deathmatch", "wait 24\npress i\nwait 1\nshow (Clone)\nshow kill_text\nquit\n"));
-		var output = b.StandardOutput.ReadToEndAsync();
-		Assert.True(until(() => planes(true).Length == 1 && planes(false).Length == 1, 30));
+		using second_game b = join("pete", "deathmatch", "");
+		Assert.True(until(() => planes(true).Length == 1 && planes(false).Length == 1, 30), b.text);
 		score_manager scores = GameObject.FindWithTag("score_manager").GetComponent<score_manager>();
 		Assert.True(until(() => scores.id_all.Contains("pete") && scores.id_all.Contains("olga"), 5));
 		Vector3 seen = planes(false)[0].transform.position;
@@ -81,9 +75,11 @@ public class online_tests : game
 		Assert.NotEqual(seen, planes(false)[0].transform.position);
 		shoot_down(scores, "olga", 1);
 		Assert.Equal(1, scores.dead_all[Array.IndexOf(scores.id_all, "pete")]);
-		Assert.True(until(() => b.HasExited, 40));
-		Assert.Equal(2, output.Result.Split('\n').Count(l => l.StartsWith("plane")));
-		Assert.Contains("\"KILL:\n1\n0\"", output.Result.Replace("\n0\n1\"", "\n1\n0\""));
+		b.wait_for("the entry fee", l => l.StartsWith("cost!"), null);
+		b.send("wait 2\npress i\nwait 1\nshow (Clone)\nshow kill_text\nquit\n");
+		Assert.True(until(() => b.exited, 40));
+		Assert.True(b.text.Split('\n').Count(l => l.StartsWith("plane") && l.Contains("(Clone) ")) == 2, b.text);
+		Assert.Contains("\"KILL:\n1\n0\"", b.text.Replace("\n0\n1\"", "\n1\n0\""));
 		Assert.True(until(() => find<in_game_ui>("in_game").info_text_mesh.Any(t => t.text == "pete LEAVED GAME!."), 10));
 		Assert.True(server.users["pete"].coins < 5000);
 		Assert.True(until(() => server.users["olga"].coins < 5000, 10));
@@ -93,8 +89,7 @@ public class online_tests : game
 	public void onevone_ends_at_three_kills_with_the_winner_rewarded_in_both_games()
 	{
 		host("rita", "onevone");
-		Process b = second("sam", join("onevone", "wait 70\nquit\n"));
-		var output = b.StandardOutput.ReadToEndAsync();
+		using second_game b = join("sam", "onevone", "wait 70\nquit\n");
 		Assert.True(until(() => planes(true).Length == 1 && planes(false).Length == 1, 30));
 		score_manager scores = GameObject.FindWithTag("score_manager").GetComponent<score_manager>();
 		Assert.True(until(() => scores.id_all.Contains("sam"), 5));
@@ -107,13 +102,57 @@ public class online_tests : game
 	}
 }
 
+// the second game: the host program as a user runs it, waiting for its hangar and master server; each click waits
+// until the button shows there
+public class second_game : IDisposable
+{
+	readonly Process p;
+	readonly StringBuilder output = new StringBuilder();
+
+	public second_game(string user)
+	{
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "host.dll") + " login --user " + user)
+		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+		start.Environment["GAME_SERVER_URL"] = user_data.server_url;
+		start.Environment["PLAYERPREFS_FILE"] = Path.GetTempFileName();
+		p = Process.Start(start);
+		p.OutputDataReceived += (o, e) => { lock (output) output.Append(e.Data).Append('\n'); };
+		p.BeginOutputReadLine();
+		wait_for("the hangar", l => l.StartsWith("plane_text ") && !l.EndsWith("\"\""), "show plane_text\n");
+		wait_for("the master server", l => l.StartsWith("set master"), null);
+	}
+
+	public string text { get { lock (output) return output.ToString(); } }
+	public bool exited { get { return p.HasExited; } }
+	public void send(string commands) { p.StandardInput.Write(commands); p.StandardInput.Flush(); }
+
+	// steps this game until a line of the second game's output is the one looked for, typing the question again meanwhile
+	public void wait_for(string what, Func<string, bool> line, string ask)
+	{
+		int asked = 0;
+		Assert.True(online_tests.until(() =>
+		{
+			if (ask != null && asked++ % 10 == 0) send(ask);
+			return text.Split('\n').Any(line);
+		}, 40), what + " did not show:\n" + text);
+	}
+
+	public void click(string name)
+	{
+		wait_for(name, l => l.StartsWith(name + " "), "show " + name + "\n");
+		send("click " + name + "\n");
+	}
+
+	public void Dispose() { if (!p.HasExited) p.Kill(); }
+}
+
 public class team_online_tests : game
 {
 	[Fact]
 	public void teamfight_puts_the_joiner_in_the_other_group_and_counts_its_team_down()
 	{
 		online_tests.host("tina", "teamfight");
-		Process b = online_tests.second("ugo", online_tests.join("teamfight", "wait 30\nquit\n"));
+		using second_game b = online_tests.join("ugo", "teamfight", "wait 30\nquit\n");
 		Assert.True(online_tests.until(() => online_tests.planes(false).Length == 1, 30));
 		score_manager scores = GameObject.FindWithTag("score_manager").GetComponent<score_manager>();
 		Assert.True(online_tests.until(() => scores.id_all.Contains("ugo"), 5));
@@ -121,7 +160,6 @@ public class team_online_tests : game
 		online_tests.shoot_down(scores, "tina", 1);
 		Assert.Equal(12, scores.team_green);
 		Assert.Equal(11, scores.team_red);
-		b.Kill();
 	}
 }
 
@@ -170,12 +208,14 @@ public class ending_tests : game
 	public void a_lost_server_ends_the_battle_with_the_final_score_and_its_reward()
 	{
 		server.hosts.Clear();
-		Process a = online_tests.second("xena", "wait 4\nclick button_deathmatch\nwait 0.3\nclick button_host\nwait 25\nquit\n");
+		using second_game a = new second_game("xena");
+		a.click("button_deathmatch");
+		a.click("button_host");
+		a.send("wait 25\nquit\n");
 		Assert.True(online_tests.until(() => server.hosts.Count == 1, 20));
 		join_from_list("yuri", "deathmatch");
 		Assert.True(online_tests.until(() => online_tests.planes(true).Length == 1, 20));
 		Assert.True(online_tests.until(() => find<in_game_ui>("in_game").final_text.text == "BATTLE ENDED !", 30));
 		Assert.True(online_tests.until(() => server.users["yuri"].exp > 0, 5));
-		a.WaitForExit();
 	}
 }
