@@ -27,9 +27,12 @@ public static partial class scenes
 		m.button_mission = new GameObject[6];
 		for (int i = 0; i < 6; i++) m.button_mission[i] = build.button("button_mission" + i);
 		m.mission_asset = build.data("mission_table.txt");
-		build.add<network_manager>("network_manager").cost_coin_url = "cost_coin.php";
+		network_manager n = build.add<network_manager>("network_manager");
+		n.cost_coin_url = "cost_coin.php";
+		m.network_manager = n;
 		server_ui s = build.add<server_ui>("server_ui");
 		s.master_url = "master_list.php";
+		s.network_manager = n;
 		s.button_server = new GameObject[4];
 		s.button_server_text = new TextMesh[4];
 		for (int i = 0; i < 4; i++)
@@ -42,6 +45,10 @@ public static partial class scenes
 		s.button_preves = build.button("server_preves");
 		special_ui sp = build.add<special_ui>("special_ui");
 		sp.check_paid_url = "check_paid.php";
+		sp.special_panel = build.art("special_panel", sp.transform);
+		sp.confirm_button = build.button("confirm_button");
+		sp.cancel_button = build.button("cancel_button");
+		sp.confirm_button.transform.parent = sp.cancel_button.transform.parent = sp.special_panel.transform;
 		build.add<iap_pay>("iap_pay").pay_url = "pay.php";
 		foreach (Component c in new Component[] { a, p, m, s, sp, build.add<iap_ui>("iap_ui") }) build.fill(c);
 		sp.special_panel.SetActive(false);

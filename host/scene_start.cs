@@ -47,5 +47,11 @@ public static partial class scenes
 	{
 		help_choose choose = build.camera("camera", Vector3.zero, true).gameObject.AddComponent<help_choose>();
 		build.fill(choose);
+		// help_choose's normal button size is 10: the same place and size with the collider a tenth
+		foreach (GameObject b in new[] { choose.confirm_button, choose.cancel_button })
+		{
+			b.transform.localScale = new Vector3(10, 10, 10);
+			b.GetComponent<BoxCollider>().size /= 10;
+		}
 	}
 }

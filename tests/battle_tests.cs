@@ -211,12 +211,16 @@ public class battle_tests : game
 		run(0.25f);
 		Assert.Equal("death KILLED COM with ", info);
 		Assert.True(ui.info_killtype_01[2].activeSelf);
+		Assert.Equal(1, ui.kill_mark_all.transform.childCount);
 		Assert.True(foe.plane_sys.crash);
 		Assert.True(GameObject.Find("explosion_big(Clone)"));
 		run(5);
 		Assert.False(foe);
 		Assert.Equal("YOU WIN !", ui.final_text.text);
 		Assert.Equal(5300, server.users["death"].coins);
+		me.gotdamage(me.max_hp * 2, "COM", 1);
+		run(0.25f);
+		Assert.Equal(0, ui.kill_mark_all.transform.childCount);
 	}
 
 	[Fact]

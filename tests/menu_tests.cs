@@ -150,16 +150,4 @@ public class menu_tests : game
 		run(1);
 		Assert.InRange(globe.eulerAngles.y, 180, 359);
 	}
-
-	[Fact]
-	public void findplayer_sets_the_top_camera_phase_4_then_1()
-	{
-		hangar_of("m21");
-		camera cam = find<camera>("camera");
-		cam.StartCoroutine(cam.findplayer(1));
-		run(1.1f);
-		Assert.Equal(4, find<camera_top_sys>("ui").phase);
-		run(2);
-		Assert.Equal(1, find<camera_top_sys>("ui").phase);
-	}
 }

@@ -191,7 +191,7 @@ public class ending_tests : game
 	}
 
 	[Fact]
-	public void a_host_that_is_gone_fails_to_connect_and_quits()
+	public void a_host_that_is_gone_fails_to_connect_and_quits_and_the_main_menu_then_hosts()
 	{
 		server.hosts.Clear();
 		server.hosts.Add(new game_server.host_entry { type = "deathmatch", name = "gone", comment = "0", ip = "127.0.0.1", port = game_server.server.free_port(), connected = 1, limit = 8 });
@@ -201,6 +201,10 @@ public class ending_tests : game
 		Assert.Contains(find<in_game_ui>("in_game").info_text_mesh, t => t.text == "FAILED TO CONNECT!");
 		run(5);
 		Assert.Equal("main", loading.levelname);
+		run(25);
+		command("click button_deathmatch");
+		command("click button_host");
+		Assert.True(online_tests.until(() => level == "back01", 6));
 		server.hosts.Clear();
 	}
 

@@ -102,6 +102,10 @@ public class choose_tests : game
 		Assert.Equal("help", loading.levelname);
 		load("help_choose");
 		run(0.1f);
+		command("touch 800 100 began");
+		run(0.1f);
+		command("touch 800 100 ended");
+		run(0.1f);
 		command("click cancel_button");
 		run(0.1f);
 		Assert.Equal("login", loading.levelname);

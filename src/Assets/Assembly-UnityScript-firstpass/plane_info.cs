@@ -225,7 +225,7 @@ public class plane_info : MonoBehaviour
 										score_manager.update_score(player_name, 0, 1);
 									}
 								}
-								if (((uLink.NetworkView)gameObject.GetComponent(typeof(uLink.NetworkView))).isMine || (user_data.game_type == "mission" && !ai_sys.enabled))
+								if ((((uLink.NetworkView)gameObject.GetComponent(typeof(uLink.NetworkView))).isMine && uLink.Network.peerType != uLink.NetworkPeerType.Disconnected) || (user_data.game_type == "mission" && !ai_sys.enabled))
 								{
 									in_game_ui.update_kill_count(0);
 								}
