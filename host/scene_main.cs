@@ -45,12 +45,9 @@ public static partial class scenes
 		s.button_preves = build.button("server_preves");
 		special_ui sp = build.add<special_ui>("special_ui");
 		sp.check_paid_url = "check_paid.php";
-		sp.special_panel = build.art("special_panel", sp.transform);
-		sp.confirm_button = build.button("confirm_button");
-		sp.cancel_button = build.button("cancel_button");
-		sp.confirm_button.transform.parent = sp.cancel_button.transform.parent = sp.special_panel.transform;
 		build.add<iap_pay>("iap_pay").pay_url = "pay.php";
 		foreach (Component c in new Component[] { a, p, m, s, sp, build.add<iap_ui>("iap_ui") }) build.fill(c);
+		sp.confirm_button.transform.parent = sp.cancel_button.transform.parent = sp.special_panel.transform;
 		sp.special_panel.SetActive(false);
 		a.connecting.SetActive(false);
 	}
