@@ -8,7 +8,7 @@ public class smork_trail : MonoBehaviour {
 
 		public void Start ()
 	 {
-			rigidbody.drag = (float)Random.Range (0, 1);
+			rigidbody.drag = Random.Range (0f, 1f);
 			trailRenderer.endWidth = 1 + Random.value * 6;
 			trailRenderer.startWidth = .1f + Random.value * .5f;
 			trailRenderer.time = .3f + Random.value * 4;

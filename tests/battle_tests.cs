@@ -189,6 +189,16 @@ public class battle_tests : game
 		Assert.InRange(pm.plane_clone.GetComponent<plane_sys>().sniper_sys.sniper_reload, 2.5f, 3);
 		run(2);
 		Assert.False(GameObject.Find("sniper_zidan(Clone)"));
+		// a plane without a sniper: a touch on the sniper button's place is no error
+		mission("snipe1", 1, "0");
+		System.IO.StringWriter errors = new System.IO.StringWriter();
+		System.Console.SetError(errors);
+		command("touch 900 150 began");
+		run(0.1f);
+		command("touch 900 150 ended");
+		run(0.1f);
+		System.Console.SetError(new System.IO.StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+		Assert.Equal("", errors.ToString());
 	}
 
 	[Fact]

@@ -99,6 +99,11 @@ public class online_tests : game
 		Assert.True(until(() => server.users["rita"].exp > exp, 5));
 		Assert.True(server.users["rita"].coins > coins - 100);
 		Assert.True(until(() => server.users["sam"].exp > 0, 20));
+		// sam leaving after the end does not end and reward the battle again
+		exp = server.users["rita"].exp;
+		b.Dispose();
+		until(() => false, 3);
+		Assert.Equal(exp, server.users["rita"].exp);
 	}
 }
 

@@ -32,6 +32,7 @@ public class ai_sys : MonoBehaviour {
   
   public virtual void find_near_enemy () {
     enemy_dis = 9999;
+    enemy_bad_dis = 9999;
     enemy_all = GameObject.FindGameObjectsWithTag(enemytag);
      
     int i = 0;
@@ -53,7 +54,7 @@ public class ai_sys : MonoBehaviour {
             enemy_dis = now_dis;
             enemy = t;
           }
-        }else if (enemy_dis > now_dis) {
+        }else if (enemy_bad_dis > now_dis) {
           enemy_bad_dis = now_dis;
           enemy_bad = t;
         }}

@@ -30,6 +30,7 @@ public class cg_net : MonoBehaviour {
   
   public virtual void Update () {
     if (ready && Input.GetMouseButtonDown(0)) {
+      ready = false;
       StartCoroutine(go_login());
     }
      

@@ -187,6 +187,8 @@ public class machinegun_sys : MonoBehaviour
 		destroy_time = (float)0;
 		destroy_time = dis / (float)300;
 		yield return new WaitForSeconds(destroy_time);
+		if (!enemy)
+			yield break;
 		plane_info plane_info = null;
 		plane_info = (plane_info)enemy.GetComponent("plane_info");
 		plane_info.gotdamage(machinegun_damage, playername, 0);

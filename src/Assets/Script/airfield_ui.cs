@@ -145,6 +145,8 @@ public class airfield_ui : MonoBehaviour
 	{
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hitInfo = default(RaycastHit);
+		if (Input.GetMouseButtonUp(0))
+			make_button.transform.localScale = new Vector3(0.75f, 0.75f, 0.75f);
 		if (!Physics.Raycast(ray, out hitInfo, 100))
 			return;
 		if (Input.GetMouseButtonDown(0) && hitInfo.collider.gameObject == make_button)
@@ -154,7 +156,6 @@ public class airfield_ui : MonoBehaviour
 		}
 		if (!Input.GetMouseButtonUp(0))
 			return;
-		make_button.transform.localScale = new Vector3(0.75f, 0.75f, 0.75f);
 		if (hitInfo.collider.gameObject != make_button)
 			return;
 		if (this.player_ui.user_zuanshi >= cur_plane_id * cur_plane_id + 7)

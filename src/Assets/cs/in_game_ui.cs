@@ -242,9 +242,11 @@ public class in_game_ui : MonoBehaviour
 						StartCoroutine (quit ());
 					}
 				}
-				button_quit.transform.localScale = new Vector3 ((float)1, (float)1, (float)1);
-				button_score.transform.localScale = new Vector3 ((float)1, (float)1, (float)1);
 			}
+		}
+		if (Input.GetMouseButtonUp (0)) {
+			button_quit.transform.localScale = new Vector3 ((float)1, (float)1, (float)1);
+			button_score.transform.localScale = new Vector3 ((float)1, (float)1, (float)1);
 		}
 		if (Input.GetKeyDown ("i")) {
 			score_bar.SetActive (true);
@@ -480,14 +482,14 @@ public class in_game_ui : MonoBehaviour
 					}
 				}
 			}
-			final_exp = kill_score / (dead_score + 2) * ((user_data.user_exp + 1000.1f) / 1000.1f) + kill_score + 3;
+			final_exp = (float)kill_score / (dead_score + 2) * ((user_data.user_exp + 1000.1f) / 1000.1f) + kill_score + 3;
 			StartCoroutine (fight_end ());
 		} else {
 			if (user_data.game_type == "deathmatch") {
 				final_text.text = "BATTLE ENDED !";
 				PlayerPrefs.SetInt ("special", PlayerPrefs.GetInt ("special") + 1);
 				final_jinbi = 411 * ((user_data.user_exp + 1000.1f) / 1000.1f) * kill_score + 120 * (user_data.user_exp + 400.1f) / 400.1f;
-				final_exp = kill_score / (dead_score + 2) * ((user_data.user_exp + 1000.1f) / 1000.1f) + kill_score + 3;
+				final_exp = (float)kill_score / (dead_score + 2) * ((user_data.user_exp + 1000.1f) / 1000.1f) + kill_score + 3;
 				StartCoroutine (fight_end ());
 				AudioSource.PlayClipAtPoint (win_sound, transform.position);
 			} else {
@@ -511,7 +513,7 @@ public class in_game_ui : MonoBehaviour
 							}
 						}
 					}
-					final_exp = kill_score / (dead_score + 2) * ((user_data.user_exp + 1000.1f) / 1000.1f) + kill_score + 3;
+					final_exp = (float)kill_score / (dead_score + 2) * ((user_data.user_exp + 1000.1f) / 1000.1f) + kill_score + 3;
 					StartCoroutine (fight_end ());
 				} else {
 					if (user_data.game_type == "mission") {
@@ -616,7 +618,9 @@ public class in_game_ui : MonoBehaviour
 				score_text01.text = 0 + " / " + 3;
 				name_text02.text = "waiting...";
 				score_text02.text = 0 + " / " + 3;
-				StartCoroutine (final_score ());
+				if (!battle_end) {
+					StartCoroutine (final_score ());
+				}
 			}
 			GameObject[] players = GameObject.FindGameObjectsWithTag ("Player");
 			for (int i = 0; i < players.Length; i++) {

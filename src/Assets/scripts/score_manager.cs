@@ -17,7 +17,7 @@ public class score_manager : MonoBehaviour {
 		 in_game_ui.score_manager=this;
 	 team_green=12;
 	 team_red=12;
-	 time_left=(int)(Time.timeSinceLevelLoad+250);
+	 time_left=(int)(250-Time.timeSinceLevelLoad);
 	 player_manager p_m=null;
 	 p_m=GameObject.Find("player_manager").GetComponent("player_manager") as player_manager;
 	 p_m.new_score_manager=gameObject;

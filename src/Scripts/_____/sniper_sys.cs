@@ -74,6 +74,8 @@ public class sniper_sys : MonoBehaviour
 		float destroy_time;
 		destroy_time = dis/500;
 		yield return new WaitForSeconds(destroy_time);
+		if (!enemy)
+			yield break;
 		plane_info plane_info = null;
 		plane_info = enemy.GetComponent("plane_info") as plane_info;
 		plane_info.gotdamage(sniper_damage,playername,2);

@@ -62,6 +62,8 @@ public class shootgun_sys : MonoBehaviour {
 		float destroy_time;
 		destroy_time = dis/200;
 		yield return new WaitForSeconds(destroy_time);
+		if (!enemy)
+			yield break;
 		plane_info plane_info = null;
 		plane_info = enemy.GetComponent("plane_info") as plane_info;
 		plane_info.gotdamage(shootgun_damage,playername,1);

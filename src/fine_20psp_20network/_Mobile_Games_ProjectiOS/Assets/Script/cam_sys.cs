@@ -274,7 +274,7 @@ public class cam_sys : MonoBehaviour
                                         }
                                         else
                                         {
-                                            if (!(plane_sys.sniper_sys.sniper_reload > 0))
+                                            if (plane_sys.sniper_sys && !(plane_sys.sniper_sys.sniper_reload > 0))
                                                 if (!(plane_sys.plane_body.transform.localEulerAngles.x < 80))
                                                 {
                                                     sniper_mode = true;
@@ -336,7 +336,7 @@ public class cam_sys : MonoBehaviour
                                         }
                                     }
                                 }
-                                if (sniper_mode == false || viewback == false)
+                                if (sniper_mode == false && viewback == false)
                                     if (!fire_button.guiTexture.HitTest((Vector3)Input.touches[i].position) && 
                                         !sniper_button.guiTexture.HitTest((Vector3)Input.touches[i].position) && 
                                         !shootgun_button.guiTexture.HitTest((Vector3)Input.touches[i].position) && 
