@@ -191,13 +191,14 @@ public class battle_tests : game
 		Assert.False(GameObject.Find("sniper_zidan(Clone)"));
 		// a plane without a sniper: a touch on the sniper button's place is no error
 		mission("snipe1", 1, "0");
+		System.IO.TextWriter stderr = System.Console.Error;
 		System.IO.StringWriter errors = new System.IO.StringWriter();
 		System.Console.SetError(errors);
 		command("touch 900 150 began");
 		run(0.1f);
 		command("touch 900 150 ended");
 		run(0.1f);
-		System.Console.SetError(new System.IO.StreamWriter(System.Console.OpenStandardError()) { AutoFlush = true });
+		System.Console.SetError(stderr);
 		Assert.Equal("", errors.ToString());
 	}
 
