@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -41,18 +40,12 @@ public class machinegun_sys : MonoBehaviour
 		weapon_fire = new GameObject[transform.childCount];
 		weapon_effect = new GameObject[transform.childCount];
 		int i = 0;
-		System.Collections.IEnumerator enumerator = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(transform);
-		while (enumerator.MoveNext())
+		foreach (Transform child in transform)
 		{
-			Transform child = (Transform)RuntimeServices.Coerce(enumerator.Current, typeof(Transform));
 			weapon_fire[i] = child.gameObject;
-			UnityScript.Lang.UnityRuntimeServices.Update(enumerator, child);
-			System.Collections.IEnumerator enumerator2 = UnityScript.Lang.UnityRuntimeServices.GetEnumerator(weapon_fire[i].transform);
-			while (enumerator2.MoveNext())
+			foreach (Transform effect in weapon_fire[i].transform)
 			{
-				Transform effect = (Transform)RuntimeServices.Coerce(enumerator2.Current, typeof(Transform));
 				weapon_effect[i] = effect.gameObject;
-				UnityScript.Lang.UnityRuntimeServices.Update(enumerator2, effect);
 				weapon_effect[i].renderer.enabled = false;
 			}
 			i++;
@@ -111,7 +104,7 @@ public class machinegun_sys : MonoBehaviour
 			next_shoot -= Time.deltaTime;
 		}
 		int i = 0;
-		while (i < UnityScript.Lang.Extensions.get_length(weapon_fire))
+		while (i < weapon_fire.Length)
 		{
 			if (fire_time > (float)0 && !machinegun_overheat)
 			{
@@ -151,7 +144,7 @@ public class machinegun_sys : MonoBehaviour
 	{
 		machinegun_p_energy = (float)1;
 		int i = 0;
-		while (i < UnityScript.Lang.Extensions.get_length(weapon_fire))
+		while (i < weapon_fire.Length)
 		{
 			RaycastHit raycastHit = default(RaycastHit);
 			Physics.Raycast(weapon_fire[i].transform.position, transform.forward, out raycastHit, machinegun_dis);

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang.Runtime;
 using UnityEngine;
 
 [Serializable]
@@ -91,7 +90,7 @@ public class plane_info : MonoBehaviour
 					if (enemy_weapon_in == 3)
 					{
 						smork_hurt.particleEmitter.emit = true;
-						AudioSource.PlayClipAtPoint(gun_hit_audio[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(gun_hit_audio))], transform.position);
+						AudioSource.PlayClipAtPoint(gun_hit_audio[UnityEngine.Random.Range(0, gun_hit_audio.Length)], transform.position);
 					}
 				}
 			}
@@ -99,7 +98,7 @@ public class plane_info : MonoBehaviour
 			{
 				smork_hurt.particleEmitter.emit = true;
 				explosion_small.particleEmitter.Emit();
-				AudioSource.PlayClipAtPoint(gun_hit_audio[UnityEngine.Random.Range(0, UnityScript.Lang.Extensions.get_length(gun_hit_audio))], transform.position);
+				AudioSource.PlayClipAtPoint(gun_hit_audio[UnityEngine.Random.Range(0, gun_hit_audio.Length)], transform.position);
 			}
 			plane_sys.been_hit = 0.1f;
 			if (ai_sys.enabled)

@@ -1,5 +1,4 @@
 using System;
-using Boo.Lang;
 using UnityEngine;
 using System.Collections;
 
@@ -124,10 +123,10 @@ public class airfield_ui : MonoBehaviour
 
 	public IEnumerator Start()
 	{
-		download_data_url = Boo.Lang.Runtime.RuntimeServices.op_Addition(global::user_data.server_url, download_data_url);
-		update_user_data_url = Boo.Lang.Runtime.RuntimeServices.op_Addition(global::user_data.server_url, update_user_data_url);
-		unlock_url = Boo.Lang.Runtime.RuntimeServices.op_Addition(global::user_data.server_url, unlock_url);
-		make_url = Boo.Lang.Runtime.RuntimeServices.op_Addition(global::user_data.server_url, make_url);
+		download_data_url = user_data.server_url + download_data_url;
+		update_user_data_url = user_data.server_url + update_user_data_url;
+		unlock_url = user_data.server_url + unlock_url;
+		make_url = user_data.server_url + make_url;
 		download_time = 0;
 		update_time = 0;
 		mainbar_ui.plane_ready = false;
@@ -216,7 +215,7 @@ public class airfield_ui : MonoBehaviour
 			price_icon_jinbi.SetActive(false);
 		}
 		exp_text.text = www_data[cur_plane_id].Split(","[0])[16];
-		if (Boo.Lang.Runtime.RuntimeServices.op_Member(cur_plane_id.ToString(), this.player_ui.user_all_plane_str))
+		if (System.Array.IndexOf(this.player_ui.user_all_plane_str, cur_plane_id.ToString()) >= 0)
 		{
 			available_icon.SetActive(false);
 			state_bar.SetActive(true);
@@ -243,7 +242,7 @@ public class airfield_ui : MonoBehaviour
 			upgrade_bar.SetActive(false);
 			for (int i = 0; i < 28; ++i)
 			{
-				if (Int32.Parse(www_data[i].Split(","[0])[16]) > this.player_ui.user_max_exp && !Boo.Lang.Runtime.RuntimeServices.op_Member(i.ToString(), this.player_ui.user_all_plane_str))
+				if (Int32.Parse(www_data[i].Split(","[0])[16]) > this.player_ui.user_max_exp && System.Array.IndexOf(this.player_ui.user_all_plane_str, i.ToString()) < 0)
 				{
 					if (cur_plane_id == i)
 					{
@@ -440,7 +439,7 @@ public class airfield_ui : MonoBehaviour
 		this.mainbar_ui.back_close = false;
 		this.mainbar_ui.state_close = false;
 		this.mainbar_ui.upgrade_close = false;
-		if (Boo.Lang.Runtime.RuntimeServices.op_Member(cur_plane_id.ToString(), this.player_ui.user_all_plane_str))
+		if (System.Array.IndexOf(this.player_ui.user_all_plane_str, cur_plane_id.ToString()) >= 0)
 		{
 			lock_icon.SetActive(false);
 			unlock_bar.SetActive(false);

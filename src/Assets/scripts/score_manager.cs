@@ -97,7 +97,7 @@ public class score_manager : MonoBehaviour {
 	 if ((GetComponent(typeof(uLink.NetworkView))as uLink.NetworkView).isMine) { 
       if (uLink.Network.peerType!=uLink.NetworkPeerType.Disconnected) {		       
 	 string data_send;
-        data_send=new UnityScript.Lang.Array((IEnumerable)id_all).join(",")+"/"+new UnityScript.Lang.Array((IEnumerable)kill_all).join(",")+"/"+new UnityScript.Lang.Array((IEnumerable)dead_all).join(",")+"/"+new UnityScript.Lang.Array((IEnumerable)grounp_name_all).join(",");
+        data_send=string.Join(",",id_all)+"/"+string.Join(",",kill_all)+"/"+string.Join(",",dead_all)+"/"+string.Join(",",grounp_name_all);
         time_left=(int)(250-Time.timeSinceLevelLoad);
         (GetComponent(typeof(uLink.NetworkView))as uLink.NetworkView).RPC("recive_data",uLink.RPCMode.All,data_send,team_green,team_red,time_left);
         }
