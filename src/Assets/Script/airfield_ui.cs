@@ -117,10 +117,6 @@ public class airfield_ui : MonoBehaviour
 
 	public AudioClip error_sound;
 
-	public airfield_ui()
-	{
-	}
-
 	public IEnumerator Start()
 	{
 		download_data_url = user_data.server_url + download_data_url;
@@ -131,9 +127,9 @@ public class airfield_ui : MonoBehaviour
 		update_time = 0;
 		mainbar_ui.plane_ready = false;
 		yield return new WaitForSeconds(1.5f);
-		if (global::user_data.all_plane_data != null)
+		if (user_data.all_plane_data != null)
 		{
-			www_data = global::user_data.all_plane_data;
+			www_data = user_data.all_plane_data;
 			mainbar_ui.plane_ready = true;
 		}
 		else
@@ -143,7 +139,7 @@ public class airfield_ui : MonoBehaviour
 	public void Update()
 	{
 		Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
-		RaycastHit hitInfo = default(RaycastHit);
+		RaycastHit hitInfo;
 		if (Input.GetMouseButtonUp(0))
 			make_button.transform.localScale = new Vector3(0.75f, 0.75f, 0.75f);
 		if (!Physics.Raycast(ray, out hitInfo, 100))
@@ -171,14 +167,14 @@ public class airfield_ui : MonoBehaviour
 	public IEnumerator download_data()
 	{
 		WWWForm userForm = new WWWForm();
-		userForm.AddField("user_hash", global::user_data.user_hash);
+		userForm.AddField("user_hash", user_data.user_hash);
 		WWW download_www = new WWW(download_data_url, userForm);
 		yield return download_www;
 		print(download_www.text);
 		if (string.IsNullOrEmpty(download_www.error))
 		{
 			www_data = download_www.text.Split("?"[0]);
-			global::user_data.all_plane_data = www_data;
+			user_data.all_plane_data = www_data;
 			mainbar_ui.plane_ready = true;
 		}
 		else
@@ -375,21 +371,20 @@ public class airfield_ui : MonoBehaviour
 	public float bar_count(int id_in, string[] data_in)
 	{
 		plane_data = data_in[cur_plane_id].Split(","[0]);
-		float parm1 = 0;
-		parm1 = (float.Parse(plane_data[id_in]) != 0) ? (((float.Parse(plane_data[id_in]) - cut_data[id_in]) / (max_data[id_in] - cut_data[id_in]))) : 0;
-		if (!(parm1 <= 1))
-			parm1 = 1;
-		return parm1;
+		float bar = (float.Parse(plane_data[id_in]) != 0) ? (((float.Parse(plane_data[id_in]) - cut_data[id_in]) / (max_data[id_in] - cut_data[id_in]))) : 0;
+		if (bar > 1)
+			bar = 1;
+		return bar;
 	}
 
 	public IEnumerator update_user_data()
 	{
 		WWWForm wwwForm = new WWWForm();
-		wwwForm.AddField("user_hash", global::user_data.user_hash);
-		wwwForm.AddField("user_name", global::user_data.user_name);
-		wwwForm.AddField("user_pw", global::user_data.user_pw);
+		wwwForm.AddField("user_hash", user_data.user_hash);
+		wwwForm.AddField("user_name", user_data.user_name);
+		wwwForm.AddField("user_pw", user_data.user_pw);
 		wwwForm.AddField("user_cur_plane", cur_plane_id);
-		wwwForm.AddField("user_id", global::user_data.user_id);
+		wwwForm.AddField("user_id", user_data.user_id);
 		WWW update_www = new WWW(update_user_data_url, wwwForm);
 		yield return update_www;
 		if (string.IsNullOrEmpty(update_www.error))
@@ -422,11 +417,11 @@ public class airfield_ui : MonoBehaviour
 		int unlock_id = cur_plane_id;
 		mainbar_ui.player_ready = false;
 		WWWForm buy_data_form = new WWWForm();
-		buy_data_form.AddField("user_name", global::user_data.user_name);
-		buy_data_form.AddField("user_pw", global::user_data.user_pw);
+		buy_data_form.AddField("user_name", user_data.user_name);
+		buy_data_form.AddField("user_pw", user_data.user_pw);
 		buy_data_form.AddField("unlock_id", cur_plane_id);
-		buy_data_form.AddField("user_hash", global::user_data.user_hash);
-		buy_data_form.AddField("user_id", global::user_data.user_id);
+		buy_data_form.AddField("user_hash", user_data.user_hash);
+		buy_data_form.AddField("user_id", user_data.user_id);
 		WWW buy_data_www = new WWW(unlock_url, buy_data_form);
 		yield return buy_data_www;
 		if (string.IsNullOrEmpty(buy_data_www.error))
@@ -458,11 +453,11 @@ public class airfield_ui : MonoBehaviour
 	public IEnumerator make_available()
 	{
 		WWWForm wwwForm = new WWWForm();
-		wwwForm.AddField("user_hash", global::user_data.user_hash);
-		wwwForm.AddField("user_name", global::user_data.user_name);
-		wwwForm.AddField("user_pw", global::user_data.user_pw);
+		wwwForm.AddField("user_hash", user_data.user_hash);
+		wwwForm.AddField("user_name", user_data.user_name);
+		wwwForm.AddField("user_pw", user_data.user_pw);
 		wwwForm.AddField("user_cur_plane", cur_plane_id);
-		wwwForm.AddField("user_id", global::user_data.user_id);
+		wwwForm.AddField("user_id", user_data.user_id);
 		wwwForm.AddField("plane_exp", Int32.Parse(www_data[cur_plane_id].Split(","[0])[16]));
 		WWW make_www = new WWW(make_url, wwwForm);
 		yield return make_www;

@@ -129,8 +129,6 @@ public class in_game_ui : MonoBehaviour
 	
 	public void Update ()
 	{
-		RaycastHit runtimeHit;
-		Ray ray;
 		if (plane_sys && plane_info) {
 			float machinegun_rate = (plane_sys.machinegun_sys.machinegun_overheat_max - plane_sys.machinegun_sys.machinegun_overheat_count) / plane_sys.machinegun_sys.machinegun_overheat_max;
 			Vector3 machinegun_scale = machingun_enegy.transform.localScale;
@@ -150,7 +148,7 @@ public class in_game_ui : MonoBehaviour
 				Vector3 sniper_scale = sniper_enegy.transform.localScale;
 				sniper_scale.x = sniper_rate;
 				sniper_enegy.transform.localScale = sniper_scale;
-				if (!(plane_sys.sniper_sys.sniper_reload <= 0)) {
+				if (plane_sys.sniper_sys.sniper_reload > 0) {
 					if (!sniper_over.activeSelf) {
 						sniper_over.SetActive (true);
 					}
@@ -174,7 +172,7 @@ public class in_game_ui : MonoBehaviour
 				Vector3 shootgun_scale = shootgun_enegy.transform.localScale;
 				shootgun_scale.x = shootgun_rate;
 				shootgun_enegy.transform.localScale = shootgun_scale;
-				if (!(plane_sys.shootgun_sys.shootgun_reload <= 0)) {
+				if (plane_sys.shootgun_sys.shootgun_reload > 0) {
 					if (!shootgun_over.activeSelf) {
 						shootgun_over.SetActive (true);
 					}
@@ -207,16 +205,16 @@ public class in_game_ui : MonoBehaviour
 				}
 			}
 		}
-		ray = cam_ui.ScreenPointToRay (Input.mousePosition);
-		runtimeHit = new RaycastHit ();
-		if (Physics.Raycast (ray, out runtimeHit, (float)100)) {
+		Ray ray = cam_ui.ScreenPointToRay (Input.mousePosition);
+		RaycastHit hit;
+		if (Physics.Raycast (ray, out hit, 100)) {
 			if (Input.GetMouseButtonDown (0)) {
-				if (runtimeHit.collider.gameObject == button_quit) {
-					runtimeHit.transform.localScale = new Vector3 (0.9f, 0.9f, 0.9f);
+				if (hit.collider.gameObject == button_quit) {
+					hit.transform.localScale = new Vector3 (0.9f, 0.9f, 0.9f);
 					AudioSource.PlayClipAtPoint (button_sound, transform.position);
 				}
-				if (runtimeHit.collider.gameObject == button_score) {
-					runtimeHit.transform.localScale = new Vector3 (0.9f, 0.9f, 0.9f);
+				if (hit.collider.gameObject == button_score) {
+					hit.transform.localScale = new Vector3 (0.9f, 0.9f, 0.9f);
 					if (score_bar.activeSelf) {
 						score_bar.SetActive (false);
 					} else {
@@ -227,7 +225,7 @@ public class in_game_ui : MonoBehaviour
 				}
 			}
 			if (Input.GetMouseButtonUp (0)) {
-				if (runtimeHit.collider.gameObject == button_quit) {
+				if (hit.collider.gameObject == button_quit) {
 					if (user_data.game_type != "mission") {
 						if (GameObject.FindGameObjectsWithTag ("Player").Length > 1 || GameObject.FindGameObjectsWithTag ("dead_plane").Length > 0) {
 							StartCoroutine (retreat ());
@@ -245,8 +243,8 @@ public class in_game_ui : MonoBehaviour
 			}
 		}
 		if (Input.GetMouseButtonUp (0)) {
-			button_quit.transform.localScale = new Vector3 ((float)1, (float)1, (float)1);
-			button_score.transform.localScale = new Vector3 ((float)1, (float)1, (float)1);
+			button_quit.transform.localScale = new Vector3 (1, 1, 1);
+			button_score.transform.localScale = new Vector3 (1, 1, 1);
 		}
 		if (Input.GetKeyDown ("i")) {
 			score_bar.SetActive (true);
@@ -254,7 +252,7 @@ public class in_game_ui : MonoBehaviour
 		if (Input.GetKeyUp ("i")) {
 			score_bar.SetActive (false);
 		}
-		if (!(Time.time - update_time <= 5)) {
+		if (Time.time - update_time > 5) {
 			update_info_bar (string.Empty, 9);
 		}
 	}
@@ -262,13 +260,11 @@ public class in_game_ui : MonoBehaviour
 	public void update_kill_count (int count_in)
 	{
 		if (count_in == 1) {
-			GameObject new_mark = null;
-			Vector3 mark_position;
-			mark_position = new Vector3 ();
+			Vector3 mark_position = new Vector3 ();
 			mark_position.x = (kill_count - kill_count / 4 * 4) * 0.25f - 1.35f;
 			mark_position.y = 0.8f - kill_count / 4 * 0.15f;
 			mark_position.z = 2;
-			new_mark = (GameObject)Instantiate (kill_mark, mark_position, kill_mark.transform.rotation);
+			GameObject new_mark = (GameObject)Instantiate (kill_mark, mark_position, kill_mark.transform.rotation);
 			new_mark.transform.parent = kill_mark_all.transform;
 			new_mark.transform.localPosition = mark_position;
 			new_mark.SetActive (true);
@@ -284,7 +280,7 @@ public class in_game_ui : MonoBehaviour
 	public IEnumerator quit ()
 	{
 		if (!in_quit) {
-			MonoBehaviour.print ("quit!");
+			print ("quit!");
 			in_quit = true;
 			mask_effect.dark ();
 			if (uLink.Network.isServer) {
@@ -292,7 +288,7 @@ public class in_game_ui : MonoBehaviour
 			}
 			uLink.Network.Disconnect ();
 			close_all ();
-			yield return new WaitForSeconds ((float)2);
+			yield return new WaitForSeconds (2);
 			loading.levelname = "main";
 			Application.LoadLevel ("loading");
 		}
@@ -532,14 +528,14 @@ public class in_game_ui : MonoBehaviour
 							AudioSource.PlayClipAtPoint (lost_sound, transform.position);
 							StartCoroutine (fight_end ());
 						}
-						MonoBehaviour.print ("mission finshi");
+						print ("mission finshi");
 					}
 				}
 			}
 		}
 		jinbi_text.text = final_jinbi.ToString ("f0");
 		exp_text.text = final_exp.ToString ("f0");
-		yield return new WaitForSeconds ((float)2);
+		yield return new WaitForSeconds (2);
 		final_bar_all.SetActive (true);
 		yield return new WaitForSeconds (0.5f);
 		AudioSource.PlayClipAtPoint (button_sound, transform.position);
@@ -553,7 +549,7 @@ public class in_game_ui : MonoBehaviour
 		yield return new WaitForSeconds (0.5f);
 		AudioSource.PlayClipAtPoint (button_sound, transform.position);
 		jinbi_bar.SetActive (true);
-		yield return new WaitForSeconds ((float)4);
+		yield return new WaitForSeconds (4);
 		StartCoroutine (quit ());
 	}
 	
@@ -565,15 +561,14 @@ public class in_game_ui : MonoBehaviour
 		userForm.AddField ("user_mission_id", user_data.cur_mission_id);
 		userForm.AddField ("user_hash", user_data.user_hash);
 		userForm.AddField ("user_id", user_data.user_id);
-		WWW user_data_WWW;
-		user_data_WWW = new WWW (mission_end_url, userForm);
+		WWW user_data_WWW = new WWW (mission_end_url, userForm);
 		yield return user_data_WWW;
 		if (string.IsNullOrEmpty (user_data_WWW.error)) {
-			MonoBehaviour.print (user_data_WWW.text);
+			print (user_data_WWW.text);
 		} else {
 			end_time = end_time + 1;
 			if (end_time <= 1) {
-				yield return new WaitForSeconds ((float)3);
+				yield return new WaitForSeconds (3);
 				re_mission_end ();
 			}
 		}
@@ -593,13 +588,12 @@ public class in_game_ui : MonoBehaviour
 		userForm.AddField ("user_exp", (int)final_exp);
 		userForm.AddField ("user_hash", user_data.user_hash);
 		userForm.AddField ("user_id", user_data.user_id);
-		WWW user_data_WWW;
-		user_data_WWW = new WWW (fight_end_url, userForm);
+		WWW user_data_WWW = new WWW (fight_end_url, userForm);
 		yield return user_data_WWW;
 		if (!string.IsNullOrEmpty (user_data_WWW.error)) {
 			end_time = end_time + 1;
 			if (end_time <= 1) {
-				yield return new WaitForSeconds ((float)3);
+				yield return new WaitForSeconds (3);
 				re_fight_end ();
 			}
 		}
@@ -651,7 +645,7 @@ public class in_game_ui : MonoBehaviour
 	{
 		if (!battle_end) {
 			update_info_bar ("FAILED TO CONNECT!", 9);
-			MonoBehaviour.print (error);
+			print (error);
 			yield return new WaitForSeconds (2.5f);
 			StartCoroutine (quit ());
 		}
@@ -681,7 +675,7 @@ public class in_game_ui : MonoBehaviour
 	
 	public IEnumerator OnApplicationPause ()
 	{
-		yield return new WaitForSeconds ((float)1);
+		yield return new WaitForSeconds (1);
 		if (user_data.game_type != "help" && user_data.game_type != "mission" && !battle_end) {
 			StartCoroutine (retreat ());
 		}
@@ -699,7 +693,7 @@ public class in_game_ui : MonoBehaviour
 		final_exp = 0;
 		jinbi_text.text = final_jinbi.ToString ("f0");
 		exp_text.text = final_exp.ToString ("f0");
-		yield return new WaitForSeconds ((float)2);
+		yield return new WaitForSeconds (2);
 		final_bar_all.SetActive (true);
 		yield return new WaitForSeconds (0.5f);
 		AudioSource.PlayClipAtPoint (button_sound, transform.position);
@@ -713,7 +707,7 @@ public class in_game_ui : MonoBehaviour
 		yield return new WaitForSeconds (0.5f);
 		AudioSource.PlayClipAtPoint (button_sound, transform.position);
 		jinbi_bar.SetActive (true);
-		yield return new WaitForSeconds ((float)4);
+		yield return new WaitForSeconds (4);
 		StartCoroutine (quit ());
 	}
 	
@@ -735,7 +729,7 @@ public class in_game_ui : MonoBehaviour
 	
 	public void Main ()
 	{
-		InvokeRepeating ("update_player_score", (float)3, 0.5f);
-		InvokeRepeating ("check_time", (float)0, (float)1);
+		InvokeRepeating ("update_player_score", 3, 0.5f);
+		InvokeRepeating ("check_time", 0, 1);
 	}
 }

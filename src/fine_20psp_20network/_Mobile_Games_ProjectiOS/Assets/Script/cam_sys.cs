@@ -31,8 +31,6 @@ public class cam_sys : MonoBehaviour
     public GameObject shootgun_button;
     public float look_dis;
     
-    public cam_sys() {}
-    
     public virtual void Start()
     {
         AudioListener.volume = 0.35f;
@@ -122,8 +120,7 @@ public class cam_sys : MonoBehaviour
                 shootgun_button.SetActive(true);
             else
                 shootgun_button.SetActive(false);
-            SphereCollider collider = null;
-            collider = player.collider as SphereCollider;
+            SphereCollider collider = player.collider as SphereCollider;
             cam_dis = collider.radius * collider.radius + 0.5f;
             cam_height = collider.radius * 0.8f + 0.2f;
             ai_sys = player.GetComponent("ai_sys") as ai_sys;
@@ -177,8 +174,7 @@ public class cam_sys : MonoBehaviour
                 shootgun_button.SetActive(true);
             else
                 shootgun_button.SetActive(false);
-            SphereCollider collider = null;
-            collider = player.collider as SphereCollider;
+            SphereCollider collider = player.collider as SphereCollider;
             cam_dis = collider.radius * collider.radius + 0.5f;
             cam_height = collider.radius * 0.8f + 0.2f;
             ai_sys = player.GetComponent("ai_sys") as ai_sys;
@@ -231,7 +227,7 @@ public class cam_sys : MonoBehaviour
                                     sniper_fire_button.guiTexture.color = new Color(0.5f,0.5f,0.5f,0.5f);
                                     sniper_cancel_button.guiTexture.color = new Color(0.5f,0.5f,0.5f,0.5f);
                                     viewback_button.guiTexture.color = new Color(0.5f,0.5f,0.5f,0.5f);
-                                    if (fire_button.guiTexture.HitTest((Vector3)Input.touches[i].position))
+                                    if (fire_button.guiTexture.HitTest(Input.touches[i].position))
                                     {
                                         if (sniper_mode == false)
                                         {
@@ -257,7 +253,7 @@ public class cam_sys : MonoBehaviour
                                             sniper_fire_button.guiTexture.color = new Color(0.3f,0.3f,0.3f,0.5f);
                                         }
                                     }
-                                    else if (sniper_button.guiTexture.HitTest((Vector3)Input.touches[i].position))
+                                    else if (sniper_button.guiTexture.HitTest(Input.touches[i].position))
                                     {
                                         if (sniper_mode)
                                         {
@@ -274,8 +270,8 @@ public class cam_sys : MonoBehaviour
                                         }
                                         else
                                         {
-                                            if (plane_sys.sniper_sys && !(plane_sys.sniper_sys.sniper_reload > 0))
-                                                if (!(plane_sys.plane_body.transform.localEulerAngles.x < 80))
+                                            if (plane_sys.sniper_sys && plane_sys.sniper_sys.sniper_reload <= 0)
+                                                if (plane_sys.plane_body.transform.localEulerAngles.x >= 80)
                                                 {
                                                     sniper_mode = true;
                                                     sniper_button.SetActive(false);
@@ -292,7 +288,7 @@ public class cam_sys : MonoBehaviour
                                         if (addspeed)
                                             addspeed = false;
                                     }
-                                    else if (shootgun_button.guiTexture.HitTest((Vector3)Input.touches[i].position))
+                                    else if (shootgun_button.guiTexture.HitTest(Input.touches[i].position))
                                     {
                                         if (sniper_mode == false)
                                         {
@@ -302,7 +298,7 @@ public class cam_sys : MonoBehaviour
                                         }
                                         shootgun_button.guiTexture.color = new Color(0.3f,0.3f,0.3f,0.5f);
                                     }
-                                    else if (viewback_button.guiTexture.HitTest((Vector3)Input.touches[i].position))
+                                    else if (viewback_button.guiTexture.HitTest(Input.touches[i].position))
                                     {
                                         if (sniper_mode == false)
                                             viewback = true;
@@ -337,10 +333,10 @@ public class cam_sys : MonoBehaviour
                                     }
                                 }
                                 if (sniper_mode == false && viewback == false)
-                                    if (!fire_button.guiTexture.HitTest((Vector3)Input.touches[i].position) && 
-                                        !sniper_button.guiTexture.HitTest((Vector3)Input.touches[i].position) && 
-                                        !shootgun_button.guiTexture.HitTest((Vector3)Input.touches[i].position) && 
-                                        !viewback_button.guiTexture.HitTest((Vector3)Input.touches[i].position))
+                                    if (!fire_button.guiTexture.HitTest(Input.touches[i].position) && 
+                                        !sniper_button.guiTexture.HitTest(Input.touches[i].position) && 
+                                        !shootgun_button.guiTexture.HitTest(Input.touches[i].position) && 
+                                        !viewback_button.guiTexture.HitTest(Input.touches[i].position))
                                     {
                                         addspeed = true;
                                         plane_sys.do_addspeed(0.2f);
@@ -375,8 +371,8 @@ public class cam_sys : MonoBehaviour
                         if (sniper_mode)
                             sniper_mode = false;
                         else if (plane_sys.sniper_sys)
-                            if (!(plane_sys.sniper_sys.sniper_reload > 0))
-                                if (!(plane_sys.plane_body.transform.localEulerAngles.x < 80))
+                            if (plane_sys.sniper_sys.sniper_reload <= 0)
+                                if (plane_sys.plane_body.transform.localEulerAngles.x >= 80)
                                     sniper_mode = true;
                         if (addspeed)
                             addspeed = false;
@@ -441,7 +437,7 @@ public class cam_sys : MonoBehaviour
                     {
                         if (fire)
                             plane_sys.machinegun_firetime = 0.2f;
-                        if (addspeed && !(plane_sys.yanjingshe_time > 0) && !plane_sys.plane_out_enegy)
+                        if (addspeed && plane_sys.yanjingshe_time <= 0 && !plane_sys.plane_out_enegy)
                         {
                             camera.fieldOfView = Mathf.Lerp(camera.fieldOfView,90,Time.deltaTime * 2);
                             if (!wind.particleEmitter.emit)
@@ -504,7 +500,7 @@ public class cam_sys : MonoBehaviour
                 cam_pos = player.transform.position - player.transform.forward * cam_dis + player.transform.up * cam_height;
                 transform.LookAt(player.transform.position + player.transform.forward * 300);
             }
-            if (!(plane_sys.yanjingshe_time > 0))
+            if (plane_sys.yanjingshe_time <= 0)
             {
                 follow_speed = Mathf.Lerp(follow_speed,6,Time.deltaTime * 3);
                 look_dis = Mathf.Lerp(look_dis,50,Time.deltaTime * 0.3f);
