@@ -22,12 +22,12 @@ public class ai_sys : MonoBehaviour {
   
   public virtual void Start () {
     attacked = false;
-    plane_sys = (plane_sys)((Component)this).gameObject.GetComponent("plane_sys");
+    plane_sys = (plane_sys)gameObject.GetComponent("plane_sys");
     enemytag = "Player";
     find_near_enemy();
     ai();
     next_runaway = 0;
-    ai_level = global::user_data.cur_mission_star;
+    ai_level = user_data.cur_mission_star;
   }
   
   public virtual void find_near_enemy () {
@@ -37,7 +37,7 @@ public class ai_sys : MonoBehaviour {
      
     int i = 0;
     while (i < enemy_all.Length) {
-      if (enemy_all[i].transform.root == ((Component)transform).transform.root) {
+      if (enemy_all[i].transform.root == transform.root) {
         enemy_all[i] = null;
       }
       i++;
@@ -48,7 +48,7 @@ public class ai_sys : MonoBehaviour {
     enemy_bad = null;
     foreach (GameObject t  in  enemy_all) {
       if (t) {
-        now_dis = Vector3.Distance(((Component)transform).transform.position, t.transform.position);
+        now_dis = Vector3.Distance(transform.position, t.transform.position);
         if (check_aim(0.1f, t)) {
           if (enemy_dis > now_dis) {
             enemy_dis = now_dis;
@@ -73,14 +73,14 @@ public class ai_sys : MonoBehaviour {
         trackspeed = UnityEngine.Random.value*2.5f+1;
         action = 1;
       }else if (enemy_dis <= 100 && enemy_dis > 50) {
-        if (UnityEngine.Random.value <= (0.7)*(ai_level+3)/8) {
+        if (UnityEngine.Random.value <= 0.7*(ai_level+3)/8) {
           rot();
           action = 0;
         }else {
           trackspeed = UnityEngine.Random.value*2*(ai_level+3)/8+2;
           action = 1;
         }}else if (enemy_dis <= 50) {
-        if (UnityEngine.Random.value <= (0.9)*(ai_level+3)/8) {
+        if (UnityEngine.Random.value <= 0.9*(ai_level+3)/8) {
           rot();
           action = 0;
         }else {
@@ -89,7 +89,7 @@ public class ai_sys : MonoBehaviour {
         }}
        
        
-      if (((Component)this).transform.position.y > UnityEngine.Random.Range(200,300)) {
+      if (transform.position.y > UnityEngine.Random.Range(200,300)) {
         go_lower();
         action = 3;
       }
@@ -102,8 +102,8 @@ public class ai_sys : MonoBehaviour {
   public virtual void no_crash () {
     if (action != 4) {
       RaycastHit hit = new RaycastHit();
-      Physics.Raycast(((Component)this).transform.position, ((Component)this).transform.forward, out hit, 500);
-      if (hit.collider && ((Component)hit.collider).tag == "ground") {
+      Physics.Raycast(transform.position, transform.forward, out hit, 500);
+      if (hit.collider && hit.collider.tag == "ground") {
         if (hit.distance < 25) {
           go_higher();
           action = 2;
@@ -114,30 +114,30 @@ public class ai_sys : MonoBehaviour {
   }
   
   public virtual void rot () {
-    move_dir = new Vector2(UnityEngine.Random.Range((-0.99f),0.99f), UnityEngine.Random.Range((-0.05f),0.05f));
+    move_dir = new Vector2(UnityEngine.Random.Range(-0.99f,0.99f), UnityEngine.Random.Range(-0.05f,0.05f));
   }
   
   public virtual void turn_around () {
     if (UnityEngine.Random.value > 0.5) {
-      move_dir = new Vector2(1, UnityEngine.Random.Range((-0.05f),0.05f));
+      move_dir = new Vector2(1, UnityEngine.Random.Range(-0.05f,0.05f));
     }else {
-      move_dir = new Vector2((-1), UnityEngine.Random.Range((-0.05f),0.05f));
+      move_dir = new Vector2(-1, UnityEngine.Random.Range(-0.05f,0.05f));
     }
      
      
   }
   
   public virtual void go_higher () {
-    move_dir = new Vector2(UnityEngine.Random.Range((-0.99f),0.99f), UnityEngine.Random.Range(0.2f,0.5f));
+    move_dir = new Vector2(UnityEngine.Random.Range(-0.99f,0.99f), UnityEngine.Random.Range(0.2f,0.5f));
   }
   
   public virtual void go_lower () {
-    move_dir = new Vector2(UnityEngine.Random.Range((-0.99f),0.99f), UnityEngine.Random.Range((-0.8f),(-0.2f)));
+    move_dir = new Vector2(UnityEngine.Random.Range(-0.99f,0.99f), UnityEngine.Random.Range(-0.8f,-0.2f));
   }
   
   public virtual void run_away () {
     if (next_runaway <= 0) {
-      if (UnityEngine.Random.value <= (0.5)*(ai_level+3)/8) {
+      if (UnityEngine.Random.value <= 0.5*(ai_level+3)/8) {
         turn_around();
         action = 0;
       }else {
@@ -147,7 +147,7 @@ public class ai_sys : MonoBehaviour {
       next_runaway = 2;
     }
      
-    if (UnityEngine.Random.value <= (0.15)*(ai_level+3)/8) {
+    if (UnityEngine.Random.value <= 0.15*(ai_level+3)/8) {
       this.plane_sys.do_addspeed(UnityEngine.Random.Range(0.2f,1.5f));
     }else {
       this.plane_sys.yanjingshe_time = 1.2f;
@@ -157,14 +157,14 @@ public class ai_sys : MonoBehaviour {
   }
   
   public virtual bool check_aim (float acc, GameObject enemy_in) {
-    dotvector = Vector3.Dot(((Component)this).transform.forward, (enemy_in.transform.position-((Component)transform).transform.position).normalized);
+    dotvector = Vector3.Dot(transform.forward, (enemy_in.transform.position-transform.position).normalized);
     if (dotvector > acc) {
       return true;
     }
      
     if (dotvector > 0.85) {
       trackspeed = UnityEngine.Random.value+4;
-      if (((Component)this).transform.position.y < 300) {
+      if (transform.position.y < 300) {
         action = 1;
       }}
      
@@ -201,10 +201,10 @@ public class ai_sys : MonoBehaviour {
       this.plane_sys.move_dir = Vector2.Lerp(this.plane_sys.move_dir, move_dir, Time.deltaTime*5);
     }else if (action == 1) {
       if (enemy) {
-        enemy_dir = ((Component)this).transform.InverseTransformDirection((enemy.transform.position-((Component)transform).transform.position).normalized);
+        enemy_dir = transform.InverseTransformDirection((enemy.transform.position-transform.position).normalized);
       }
       
-      move_dir = (new Vector2(enemy_dir.x, enemy_dir.y))*trackspeed;
+      move_dir = new Vector2(enemy_dir.x, enemy_dir.y)*trackspeed;
       this.plane_sys.move_dir = Vector2.MoveTowards(this.plane_sys.move_dir, move_dir, Time.deltaTime*10);
     }else if (action == 2) {
       this.plane_sys.move_dir = Vector2.Lerp(this.plane_sys.move_dir, move_dir, Time.deltaTime*5);
@@ -218,6 +218,6 @@ public class ai_sys : MonoBehaviour {
   public virtual void Main () {
     InvokeRepeating("find_near_enemy", 1, 0.3f+UnityEngine.Random.value);
     InvokeRepeating("ai", 1, 0.3f+UnityEngine.Random.value*0.5f);
-    InvokeRepeating("attack", 5, 0.1f+UnityEngine.Random.value*0.2f+7.1f/(global::user_data.cur_mission_star*global::user_data.cur_mission_star+5));
+    InvokeRepeating("attack", 5, 0.1f+UnityEngine.Random.value*0.2f+7.1f/(user_data.cur_mission_star*user_data.cur_mission_star+5));
   }
 }

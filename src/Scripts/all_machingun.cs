@@ -8,13 +8,13 @@ public class all_machingun : MonoBehaviour {
   public float next_time;
   
   public virtual void Start () {
-    all_weapon_fire = new GameObject[((Transform)transform).childCount];
-    all_weapon_effect = new GameObject[((Transform)transform).childCount];
+    all_weapon_fire = new GameObject[transform.childCount];
+    all_weapon_effect = new GameObject[transform.childCount];
     int i = 0;
-    foreach (Transform machine_fire  in  (Transform)transform) {
-      all_weapon_fire[i] = ((Component)machine_fire).gameObject;
+    foreach (Transform machine_fire  in  transform) {
+      all_weapon_fire[i] = machine_fire.gameObject;
       foreach (Transform effect  in  all_weapon_fire[i].transform) {
-        all_weapon_effect[i] = ((Component)effect).gameObject;
+        all_weapon_effect[i] = effect.gameObject;
         all_weapon_effect[i].renderer.enabled = false;
       }
       i++;
@@ -48,11 +48,11 @@ public class all_machingun : MonoBehaviour {
   }
   
   public virtual void  random_fire () {
-    foreach (GameObject g2  in  all_weapon_fire) {
+    foreach (GameObject weapon_fire  in  all_weapon_fire) {
       if (UnityEngine.Random.value > 0.8) {
-        g2.particleEmitter.emit = true;
+        weapon_fire.particleEmitter.emit = true;
       }else {
-        g2.particleEmitter.emit = false;
+        weapon_fire.particleEmitter.emit = false;
       }
     }
      

@@ -49,8 +49,7 @@ public class sniper_sys : MonoBehaviour
 		if(sniper_reload<=0)
 		{	// 在原地再实例化一个只有particle emmiter 组件的狙击枪
 			
-			GameObject clone;			// 无意义
-			clone = (GameObject)Instantiate(sniper_zidan, transform.position, transform.rotation);
+			GameObject clone = (GameObject)Instantiate(sniper_zidan, transform.position, transform.rotation);
 			clone.SetActive(true);			// 千万不要漏写
 			RaycastHit hit;			// 是否会击中，击中谁。
 			Physics.Raycast(transform.position, transform.forward, out hit, sniper_dis);
@@ -71,13 +70,11 @@ public class sniper_sys : MonoBehaviour
 	
 	public virtual IEnumerator attack_enemy(float dis, GameObject enemy)
 	{
-		float destroy_time;
-		destroy_time = dis/500;
+		float destroy_time = dis/500;
 		yield return new WaitForSeconds(destroy_time);
 		if (!enemy)
 			yield break;
-		plane_info plane_info = null;
-		plane_info = enemy.GetComponent("plane_info") as plane_info;
+		plane_info plane_info = enemy.GetComponent("plane_info") as plane_info;
 		plane_info.gotdamage(sniper_damage,playername,2);
 
 		if(uLink.Network.peerType != uLink.NetworkPeerType.Disconnected)

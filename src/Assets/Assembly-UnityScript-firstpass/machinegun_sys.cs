@@ -32,11 +32,11 @@ public class machinegun_sys : MonoBehaviour
 
 	public virtual void Start()
 	{
-		machinegun_dis = (float)0x82;
-		machinegun_overheat_count = (float)0;
+		machinegun_dis = 130;
+		machinegun_overheat_count = 0;
 		machinegun_overheat = false;
-		fire_time = (float)0;
-		next_shoot = (float)0;
+		fire_time = 0;
+		next_shoot = 0;
 		weapon_fire = new GameObject[transform.childCount];
 		weapon_effect = new GameObject[transform.childCount];
 		int i = 0;
@@ -54,10 +54,10 @@ public class machinegun_sys : MonoBehaviour
 
 	public virtual void Update()
 	{
-		if (fire_time > (float)0)
+		if (fire_time > 0)
 		{
 			fire_time -= Time.deltaTime;
-			if (next_shoot <= (float)0 && !machinegun_overheat)
+			if (next_shoot <= 0 && !machinegun_overheat)
 			{
 				gun_fire();
 				machinegun_overheat_count += 0.2f;
@@ -84,7 +84,7 @@ public class machinegun_sys : MonoBehaviour
 				audio.enabled = false;
 			}
 		}
-		if (machinegun_overheat_count > (float)0)
+		if (machinegun_overheat_count > 0)
 		{
 			if (machinegun_overheat_count >= machinegun_overheat_max)
 			{
@@ -99,14 +99,14 @@ public class machinegun_sys : MonoBehaviour
 				machinegun_overheat = false;
 			}
 		}
-		if (next_shoot > (float)0)
+		if (next_shoot > 0)
 		{
 			next_shoot -= Time.deltaTime;
 		}
 		int i = 0;
 		while (i < weapon_fire.Length)
 		{
-			if (fire_time > (float)0 && !machinegun_overheat)
+			if (fire_time > 0 && !machinegun_overheat)
 			{
 				if (!weapon_fire[i].particleEmitter.emit)
 				{
@@ -122,7 +122,7 @@ public class machinegun_sys : MonoBehaviour
 				}
 				int angle = UnityEngine.Random.Range(0, 360);
 				Vector3 localEulerAngles = weapon_fire[i].transform.localEulerAngles;
-				localEulerAngles.z = (float)angle;
+				localEulerAngles.z = angle;
 				weapon_fire[i].transform.localEulerAngles = localEulerAngles;
 			}
 			else
@@ -142,22 +142,22 @@ public class machinegun_sys : MonoBehaviour
 
 	public virtual void gun_fire()
 	{
-		machinegun_p_energy = (float)1;
+		machinegun_p_energy = 1;
 		int i = 0;
 		while (i < weapon_fire.Length)
 		{
-			RaycastHit raycastHit = default(RaycastHit);
+			RaycastHit raycastHit;
 			Physics.Raycast(weapon_fire[i].transform.position, transform.forward, out raycastHit, machinegun_dis);
 			if (raycastHit.collider)
 			{
-				if (raycastHit.collider.tag == "Player" && !(raycastHit.transform.root == transform.root) && net_ismine)
+				if (raycastHit.collider.tag == "Player" && raycastHit.transform.root != transform.root && net_ismine)
 				{
 					StartCoroutine(attack_enemy(raycastHit.distance, raycastHit.collider.gameObject));
 				}
-				weapon_fire[i].particleEmitter.minEnergy = raycastHit.distance / (float)0x15e;
-				weapon_fire[i].particleEmitter.maxEnergy = raycastHit.distance / (float)0x15e;
-				weapon_fire[i].particleEmitter.minEmission = (float)0x960 / raycastHit.distance;
-				weapon_fire[i].particleEmitter.maxEmission = (float)0x960 / raycastHit.distance;
+				weapon_fire[i].particleEmitter.minEnergy = raycastHit.distance / 350;
+				weapon_fire[i].particleEmitter.maxEnergy = raycastHit.distance / 350;
+				weapon_fire[i].particleEmitter.minEmission = 2400 / raycastHit.distance;
+				weapon_fire[i].particleEmitter.maxEmission = 2400 / raycastHit.distance;
 			}
 			else
 			{
@@ -165,8 +165,8 @@ public class machinegun_sys : MonoBehaviour
 				{
 					weapon_fire[i].particleEmitter.minEnergy = machinegun_p_energy;
 					weapon_fire[i].particleEmitter.maxEnergy = machinegun_p_energy;
-					weapon_fire[i].particleEmitter.minEmission = (float)8;
-					weapon_fire[i].particleEmitter.maxEmission = (float)8;
+					weapon_fire[i].particleEmitter.minEmission = 8;
+					weapon_fire[i].particleEmitter.maxEmission = 8;
 				}
 			}
 			i++;
@@ -176,14 +176,11 @@ public class machinegun_sys : MonoBehaviour
 
 	public virtual System.Collections.IEnumerator attack_enemy(float dis, GameObject enemy)
 	{
-		float destroy_time;
-		destroy_time = (float)0;
-		destroy_time = dis / (float)300;
+		float destroy_time = dis / 300;
 		yield return new WaitForSeconds(destroy_time);
 		if (!enemy)
 			yield break;
-		plane_info plane_info = null;
-		plane_info = (plane_info)enemy.GetComponent("plane_info");
+		plane_info plane_info = (plane_info)enemy.GetComponent("plane_info");
 		plane_info.gotdamage(machinegun_damage, playername, 0);
 		if (uLink.Network.peerType != uLink.NetworkPeerType.Disconnected)
 		{

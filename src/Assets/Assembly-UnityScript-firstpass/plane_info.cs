@@ -62,8 +62,7 @@ public class plane_info : MonoBehaviour
 		{
 			in_game_ui = (in_game_ui)GameObject.Find("in_game").GetComponent("in_game_ui");
 		}
-		ParticleAnimator particleAnimator = null;
-		particleAnimator = (ParticleAnimator)smork_dead.GetComponent("ParticleAnimator");
+		ParticleAnimator particleAnimator = (ParticleAnimator)smork_dead.GetComponent("ParticleAnimator");
 		particleAnimator.autodestruct = false;
 	}
 
@@ -160,8 +159,8 @@ public class plane_info : MonoBehaviour
 				}
 				if (smork_hurt.particleEmitter.minEmission != 5)
 				{
-					smork_hurt.particleEmitter.minEmission = (float)5;
-					smork_hurt.particleEmitter.maxEmission = (float)6;
+					smork_hurt.particleEmitter.minEmission = 5;
+					smork_hurt.particleEmitter.maxEmission = 6;
 				}
 			}
 			else
@@ -174,8 +173,8 @@ public class plane_info : MonoBehaviour
 					}
 					if (smork_hurt.particleEmitter.minEmission != 10)
 					{
-						smork_hurt.particleEmitter.minEmission = (float)10;
-						smork_hurt.particleEmitter.maxEmission = (float)16;
+						smork_hurt.particleEmitter.minEmission = 10;
+						smork_hurt.particleEmitter.maxEmission = 16;
 					}
 				}
 				else
@@ -188,8 +187,8 @@ public class plane_info : MonoBehaviour
 						}
 						if (smork_hurt.particleEmitter.minEmission != 15)
 						{
-							smork_hurt.particleEmitter.minEmission = (float)15;
-							smork_hurt.particleEmitter.maxEmission = (float)25;
+							smork_hurt.particleEmitter.minEmission = 15;
+							smork_hurt.particleEmitter.maxEmission = 25;
 						}
 					}
 					else
@@ -249,28 +248,28 @@ public class plane_info : MonoBehaviour
 							}
 							else
 							{
-								RaycastHit raycastHit = default(RaycastHit);
-								Physics.Raycast(transform.position, transform.forward, out raycastHit, (float)0x1f4);
-								if (raycastHit.collider && !(raycastHit.collider.tag != "ground"))
+								RaycastHit raycastHit;
+								Physics.Raycast(transform.position, transform.forward, out raycastHit, 500);
+								if (raycastHit.collider && raycastHit.collider.tag == "ground")
 								{
 									if (raycastHit.distance < 3 && !dead)
 									{
 										go_dead();
 									}
 								}
-								if (transform.position.y < (float)-20
-									|| (transform.position.y > (float)0x1f4
-										|| (transform.position.x > (float)0x1f4
-											|| (transform.position.x < (float)-500
-												|| (transform.position.z > (float)0x1f4
-													|| transform.position.z < (float)-500)))))
+								if (transform.position.y < -20
+									|| (transform.position.y > 500
+										|| (transform.position.x > 500
+											|| (transform.position.x < -500
+												|| (transform.position.z > 500
+													|| transform.position.z < -500)))))
 								{
 									if (!dead)
 									{
 										go_dead();
 									}
 								}
-								if (Time.time - dead_time >= (float)5 && !dead)
+								if (Time.time - dead_time >= 5 && !dead)
 								{
 									go_dead();
 								}
@@ -287,11 +286,11 @@ public class plane_info : MonoBehaviour
 				smork_hurt.particleEmitter.emit = false;
 			}
 		}
-		if (transform.position.y < (float)-20
-			|| (transform.position.y > (float)0x1f4
-				|| (transform.position.x > (float)0x1f4
-					|| (transform.position.x < (float)-500
-						|| (transform.position.z > (float)0x1f4 || transform.position.z < (float)-500)))))
+		if (transform.position.y < -20
+			|| (transform.position.y > 500
+				|| (transform.position.x > 500
+					|| (transform.position.x < -500
+						|| (transform.position.z > 500 || transform.position.z < -500)))))
 		{
 			if (((uLink.NetworkView)GetComponent(typeof(uLink.NetworkView))).isMine || user_data.game_type == "mission")
 			{
@@ -332,15 +331,14 @@ public class plane_info : MonoBehaviour
 			{
 				ai_sys.action = 0;
 			}
-			dead_time = Time.time + (float)1000;
+			dead_time = Time.time + 1000;
 		}
 		else
 		{
 			if (user_data.game_type == "mission")
 			{
 				ai_sys.action = 0;
-				ParticleAnimator particleAnimator = null;
-				particleAnimator = (ParticleAnimator)smork_dead.GetComponent("ParticleAnimator");
+				ParticleAnimator particleAnimator = (ParticleAnimator)smork_dead.GetComponent("ParticleAnimator");
 				particleAnimator.autodestruct = true;
 				smork_dead.particleEmitter.emit = false;
 				smork_dead.transform.parent = null;
@@ -357,14 +355,14 @@ public class plane_info : MonoBehaviour
 			plane_sys.down_speed = plane_sys.plane_speed;
 			if (((uLink.NetworkView)GetComponent(typeof(uLink.NetworkView))).isMine || user_data.game_type == "mission")
 			{
-				int damage = default(int);
+				int damage;
 				if (ai_sys.enabled)
 				{
-					damage = (int)((float)max_hp * Time.deltaTime * 0.3f);
+					damage = (int)(max_hp * Time.deltaTime * 0.3f);
 				}
 				else
 				{
-					damage = (int)((float)max_hp * Time.deltaTime * (float)4);
+					damage = (int)(max_hp * Time.deltaTime * 4);
 				}
 				gotdamage(damage, "ground", 3);
 				if (ai_sys.enabled)

@@ -61,7 +61,7 @@ public class plane_net_data : MonoBehaviour
 	{
 		plane_sys = (plane_sys)gameObject.GetComponent("plane_sys");
 		plane_info = (plane_info)gameObject.GetComponent("plane_info");
-		yield return new WaitForSeconds((float)2);
+		yield return new WaitForSeconds(2);
 		StartCoroutine(update_plane_data());
 	}
 

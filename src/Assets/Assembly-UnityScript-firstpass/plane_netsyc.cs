@@ -76,14 +76,14 @@ public class plane_netsyc : MonoBehaviour
 		{
 			if (plane_hp > 0)
 			{
-				transform.position = Vector3.Lerp(transform.position, plane_pos + transform.forward * (float)2, Time.deltaTime * (float)2);
-				transform.rotation = Quaternion.Lerp(transform.rotation, plane_rot, Time.deltaTime * (float)12);
+				transform.position = Vector3.Lerp(transform.position, plane_pos + transform.forward * 2, Time.deltaTime * 2);
+				transform.rotation = Quaternion.Lerp(transform.rotation, plane_rot, Time.deltaTime * 12);
 			}
-			if (machinegun_firetime > (float)0)
+			if (machinegun_firetime > 0)
 			{
 				plane_sys.machinegun_firetime = machinegun_firetime;
 			}
-			if (yanjingshe_time > (float)0)
+			if (yanjingshe_time > 0)
 			{
 				plane_sys.yanjingshe_time = yanjingshe_time;
 			}

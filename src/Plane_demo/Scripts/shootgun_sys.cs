@@ -37,8 +37,7 @@ public class shootgun_sys : MonoBehaviour {
 			int i;
 			for(i = 0; i<25;i++)
 			{
-				Vector3 shootgun_dir = new Vector3();
-				shootgun_dir = transform.forward+transform.up*Random.Range(-0.2f,0.2f)+transform.right*Random.Range(-0.2f,0.2f);
+				Vector3 shootgun_dir = transform.forward+transform.up*Random.Range(-0.2f,0.2f)+transform.right*Random.Range(-0.2f,0.2f);
 				RaycastHit hit;
 				Physics.Raycast(transform.position, shootgun_dir, out hit, shootgun_dis);
 				if(hit.collider)
@@ -59,13 +58,11 @@ public class shootgun_sys : MonoBehaviour {
 	
 	public virtual IEnumerator attack_enemy(float dis, GameObject enemy)
 	{
-		float destroy_time;
-		destroy_time = dis/200;
+		float destroy_time = dis/200;
 		yield return new WaitForSeconds(destroy_time);
 		if (!enemy)
 			yield break;
-		plane_info plane_info = null;
-		plane_info = enemy.GetComponent("plane_info") as plane_info;
+		plane_info plane_info = enemy.GetComponent("plane_info") as plane_info;
 		plane_info.gotdamage(shootgun_damage,playername,1);
 
 		if(uLink.Network.peerType != uLink.NetworkPeerType.Disconnected)

@@ -203,9 +203,7 @@ public class plane_manager : MonoBehaviour {
 	
 	public IEnumerator reborn( float time_in , int pos_id ){
 		
-		Transform rand_pos = null;
-		
-		rand_pos = plane_info.player_manager.born_pos[ pos_id ];
+		Transform rand_pos = plane_info.player_manager.born_pos[ pos_id ];
 		
 
 		transform.position=rand_pos.position;

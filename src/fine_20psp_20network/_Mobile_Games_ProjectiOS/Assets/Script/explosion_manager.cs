@@ -10,8 +10,6 @@ public class explosion_manager : MonoBehaviour
     public GameObject smoke_trail;
     public GameObject spark;
     
-    public explosion_manager() {}
-    
     public virtual void Start()
     {
         foreach (Transform child in this.transform) 
@@ -51,36 +49,31 @@ public class explosion_manager : MonoBehaviour
     
     public virtual void do_explosion_big(Vector3 pos)
     {
-        GameObject clone = null;
-        clone = Instantiate(explosion_big,pos,this.transform.rotation) as GameObject;
+        GameObject clone = Instantiate(explosion_big,pos,this.transform.rotation) as GameObject;
         clone.SetActive(true);
     }
     
     public virtual void do_explosion_mid(Vector3 pos)
     {
-        GameObject clone = null;
-        clone = Instantiate(explosion_mid,pos,this.transform.rotation) as GameObject;
+        GameObject clone = Instantiate(explosion_mid,pos,this.transform.rotation) as GameObject;
         clone.SetActive(true);
     }
     
     public virtual void do_explosion_small(Vector3 pos)
     {
-        GameObject clone = null;
-        clone = Instantiate(explosion_small,pos,this.transform.rotation) as GameObject;
+        GameObject clone = Instantiate(explosion_small,pos,this.transform.rotation) as GameObject;
         clone.SetActive(true);
     }
     
     public virtual void do_smoke_big(Vector3 pos)
     {
-        GameObject clone = null;
-        clone = Instantiate(smoke_big,pos,this.transform.rotation) as GameObject;
+        GameObject clone = Instantiate(smoke_big,pos,this.transform.rotation) as GameObject;
         clone.SetActive(true);
     }
     
     public virtual void do_spark(Vector3 pos)
     {
-        GameObject clone = null;
-        clone = Instantiate(spark,pos,this.transform.rotation) as GameObject;
+        GameObject clone = Instantiate(spark,pos,this.transform.rotation) as GameObject;
         clone.SetActive(true);
     }
     
@@ -88,8 +81,7 @@ public class explosion_manager : MonoBehaviour
     {
         for (int i = 0; i < num; ++i)
         {
-            GameObject clone = null;
-            clone = Instantiate(smoke_trail,pos,this.transform.rotation) as GameObject;
+            GameObject clone = Instantiate(smoke_trail,pos,this.transform.rotation) as GameObject;
             clone.SetActive(true);
         }
     }
