@@ -8,9 +8,8 @@ public class mask_effect : MonoBehaviour {
 	 {
 			this.renderer.enabled = true;
 			mask_alpha = 1;
-			float alpha = mask_alpha;
 			Color temp = this.renderer.material.color;  
-			temp.a = alpha;  
+			temp.a = mask_alpha;  
 			this.renderer.material.color = temp;
 	}
 

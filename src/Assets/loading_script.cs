@@ -9,13 +9,9 @@ public class loading : MonoBehaviour
     [NonSerialized]
     public static string levelname;
 
-    public loading()
-    {
-    }
-
     public IEnumerator Start()
     {
-        AudioListener.volume = (float) 1;
+        AudioListener.volume = 1;
         yield return new WaitForSeconds(2f);
         Application.LoadLevel(levelname);
     }

@@ -15,10 +15,8 @@ public class special_ui : MonoBehaviour
 	
 	public void Start()
 	{
-		 float alpha;
          Color now_color = special_panel.renderer.material.color;
-	     alpha = 0.75f;
-	     now_color.a = alpha;
+	     now_color.a = 0.75f;
 	     special_panel.renderer.material.color = now_color;
 	     
 	     not_paid=false;

@@ -13,7 +13,7 @@ public class cg_net : MonoBehaviour {
   public mask_effect mask_effect;
   
   public virtual IEnumerator Start () {
-    check_version_url = (global::user_data.server_url+check_version_url);
+    check_version_url = user_data.server_url+check_version_url;
     ready = false;
     check_time = 0;
     user_data.user_name = null;
@@ -54,8 +54,8 @@ public class cg_net : MonoBehaviour {
   public virtual IEnumerator checkversion () {
     yield return new WaitForSeconds(1);
     WWWForm userForm = new WWWForm();
-    userForm.AddField("user_hash", global::user_data.user_hash);
-    userForm.AddField("user_version", global::user_data.user_version);
+    userForm.AddField("user_hash", user_data.user_hash);
+    userForm.AddField("user_version", user_data.user_version);
     if (Application.platform == RuntimePlatform.IPhonePlayer) {
       userForm.AddField("user_platform", "ios");
     }else if (Application.platform == RuntimePlatform.Android) {
@@ -71,7 +71,7 @@ public class cg_net : MonoBehaviour {
       if (user_data_WWW.text == "ok") {
         ready = true;
       }else {
-        global::user_data.update_url = user_data_WWW.text;
+        user_data.update_url = user_data_WWW.text;
         Application.LoadLevel("update");
       }
       print(user_data_WWW.text);

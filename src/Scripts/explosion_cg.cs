@@ -9,7 +9,7 @@ public class explosion_cg : MonoBehaviour {
   public mask_effect mask_effect;
   
   public virtual IEnumerator Start () {
-    global::user_data.cur_mission_star = 1;
+    user_data.cur_mission_star = 1;
      
     yield return new WaitForSeconds(1);
      
@@ -25,8 +25,7 @@ public class explosion_cg : MonoBehaviour {
   }
   
   public virtual void rand_exp () {
-    Vector3 pos = new Vector3();
-    pos = new Vector3(UnityEngine.Random.Range(-500,70),UnityEngine.Random.Range(10,120),UnityEngine.Random.Range(-200,90));
+    Vector3 pos = new Vector3(UnityEngine.Random.Range(-500,70),UnityEngine.Random.Range(10,120),UnityEngine.Random.Range(-200,90));
     if (UnityEngine.Random.value <= 0.85) {
       this.explosion_manager.cg_bomb_effect(pos, UnityEngine.Random.Range(2,5));
     }else {

@@ -20,10 +20,10 @@ public class logo : MonoBehaviour {
   }
   
   public virtual void Update () {
-    float f = Mathf.MoveTowards(((Component)this).gameObject.renderer.material.color.a, logo_alpha, Time.deltaTime*1);
-    Color r = ((Component)this).gameObject.renderer.material.color;
-    r.a = f;
-    ((Component)this).gameObject.renderer.material.color = r;
+    float alpha = Mathf.MoveTowards(gameObject.renderer.material.color.a, logo_alpha, Time.deltaTime);
+    Color color = gameObject.renderer.material.color;
+    color.a = alpha;
+    gameObject.renderer.material.color = color;
   }
   
   public virtual void show () {

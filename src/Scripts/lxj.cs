@@ -8,10 +8,10 @@ public class lxj : MonoBehaviour {
   }
   
   public virtual void Update () {
-    float r = ((Component)this).transform.localEulerAngles.y+Time.deltaTime*5000;
-    Vector3 r2 = ((Component)this).transform.localEulerAngles;
+    float r = transform.localEulerAngles.y+Time.deltaTime*5000;
+    Vector3 r2 = transform.localEulerAngles;
     r2.y = r;
-    ((Component)this).transform.localEulerAngles = r2;
+    transform.localEulerAngles = r2;
   }
   
   public virtual void Main () {

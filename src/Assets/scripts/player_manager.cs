@@ -104,8 +104,7 @@ public class player_manager : MonoBehaviour {
 	
 	public IEnumerator born_player_mission (float time_in) {
 	yield return new WaitForSeconds(time_in);
-		Transform born;
-		born=born_pos[Random.Range(0,born_pos.Length)];
+		Transform born=born_pos[Random.Range(0,born_pos.Length)];
 		plane_clone=(GameObject)Instantiate(plane_prefab[user_data.user_cur_plane],born.position,born.rotation);
 		bianjie.player=plane_clone;
 		grounp_name=grounp[0].name;
@@ -138,8 +137,7 @@ public class player_manager : MonoBehaviour {
 	public IEnumerator born_enemy_first () {
 		for (var i = 0; i < first_born_count; i++) {
 				yield return new WaitForSeconds(2.0f);
-				Transform born;
-				born=born_pos[Random.Range(0,born_pos.Length)];
+				Transform born=born_pos[Random.Range(0,born_pos.Length)];
 				enemy_all[i]=(GameObject)Instantiate(plane_prefab[int.Parse(user_data.cur_mission_enemy[i])],born.position,born.rotation);
 				grounp_name=grounp[1].name;
 				plane_info=enemy_all[i].GetComponent("plane_info") as plane_info;
@@ -153,8 +151,7 @@ public class player_manager : MonoBehaviour {
 	public IEnumerator born_enemy_last () {
 	for (var i = first_born_count; i < enemy_all.Length; i++){
 				yield return new WaitForSeconds(2.0f);
-				Transform born;
-				born=born_pos[Random.Range(0,born_pos.Length)];
+				Transform born=born_pos[Random.Range(0,born_pos.Length)];
 				enemy_all[i]=(GameObject)Instantiate(plane_prefab[int.Parse(user_data.cur_mission_enemy[i])],born.position,born.rotation);
 				grounp_name=grounp[1].name;
 				plane_info=enemy_all[i].GetComponent("plane_info") as plane_info;
@@ -186,8 +183,7 @@ public class player_manager : MonoBehaviour {
 	
 	public IEnumerator born_player (float time_in) {
         yield return new WaitForSeconds(time_in);
-	    Transform born;
-		born=born_pos[Random.Range(0,born_pos.Length)];
+	    Transform born=born_pos[Random.Range(0,born_pos.Length)];
 		plane_clone=uLink.Network.Instantiate(plane_prefab[user_data.user_cur_plane],born.position,born.rotation,0);
 		bianjie.player=plane_clone;
 		if (uLink.Network.isServer) {
@@ -252,8 +248,7 @@ public class player_manager : MonoBehaviour {
 		    user_data.user_exp=int.Parse(user_info[2]);
 		    user_data.user_zuanshi=int.Parse(user_info[4]);
 		    user_data.user_cur_plane=int.Parse(user_info[5]);
-		    string[] user_all_plane_data_str;
-	        user_all_plane_data_str=user_info[8].Split("?"[0]);
+		    string[] user_all_plane_data_str=user_info[8].Split("?"[0]);
 	        user_data.user_cur_plane_data_str=user_all_plane_data_str[user_data.user_cur_plane];
 		    user_data.user_max_exp=int.Parse(user_info[9]);
 		    user_data_ready=true;
@@ -265,14 +260,12 @@ public class player_manager : MonoBehaviour {
     
        if (uLink.Network.peerType==uLink.NetworkPeerType.Server||uLink.Network.peerType==uLink.NetworkPeerType.Client||user_data.game_type=="mission") {
        print("start cost oil!");
-       WWW oil_WWW;
-       WWWForm oilForm;
-       oilForm=new WWWForm();
+       WWWForm oilForm=new WWWForm();
        oilForm.AddField("user_name",user_data.user_name);
 	   oilForm.AddField("user_pw",user_data.user_pw);
        oilForm.AddField("user_hash",user_data.user_hash);
        oilForm.AddField("user_id",user_data.user_id);
-       oil_WWW=new WWW(cost_oil_url,oilForm);
+       WWW oil_WWW=new WWW(cost_oil_url,oilForm);
        yield return oil_WWW;
        print(oil_WWW.text);
 		if (string.IsNullOrEmpty(oil_WWW.error)) {

@@ -18,9 +18,8 @@ public class score_manager : MonoBehaviour {
 	 team_green=12;
 	 team_red=12;
 	 time_left=(int)(250-Time.timeSinceLevelLoad);
-	 player_manager p_m=null;
-	 p_m=GameObject.Find("player_manager").GetComponent("player_manager") as player_manager;
-	 p_m.new_score_manager=gameObject;
+	 player_manager player_manager=GameObject.Find("player_manager").GetComponent("player_manager") as player_manager;
+	 player_manager.new_score_manager=gameObject;
 	}
 	
 	[RPC]
@@ -96,8 +95,7 @@ public class score_manager : MonoBehaviour {
 	public void send_data () {
 	 if ((GetComponent(typeof(uLink.NetworkView))as uLink.NetworkView).isMine) { 
       if (uLink.Network.peerType!=uLink.NetworkPeerType.Disconnected) {		       
-	 string data_send;
-        data_send=string.Join(",",id_all)+"/"+string.Join(",",kill_all)+"/"+string.Join(",",dead_all)+"/"+string.Join(",",grounp_name_all);
+	 string data_send=string.Join(",",id_all)+"/"+string.Join(",",kill_all)+"/"+string.Join(",",dead_all)+"/"+string.Join(",",grounp_name_all);
         time_left=(int)(250-Time.timeSinceLevelLoad);
         (GetComponent(typeof(uLink.NetworkView))as uLink.NetworkView).RPC("recive_data",uLink.RPCMode.All,data_send,team_green,team_red,time_left);
         }
@@ -107,7 +105,7 @@ public class score_manager : MonoBehaviour {
 	[RPC]
 	public void recive_data (string data_in,int team_green_in,int team_red_in,int time_left_in) {
 	   if (!(GetComponent(typeof(uLink.NetworkView))as uLink.NetworkView).isMine) {
-	     string[] data_in_arry=null;
+	     string[] data_in_arry;
 	     if (data_in==null) {
 	       return;
 	     }
@@ -116,16 +114,14 @@ public class score_manager : MonoBehaviour {
 	       return;
 	     }
 	     id_all=data_in_arry[0].Split(","[0]);
-	      string[] kill_arry=null;
-	      kill_arry=data_in_arry[1].Split(","[0]);
+	      string[] kill_arry=data_in_arry[1].Split(","[0]);
 	      for (var i = 0; i < kill_arry.Length && i < kill_all.Length; i++) {
             int kill_value;
             if (int.TryParse(kill_arry[i],out kill_value)) {
               kill_all[i]=kill_value;
             }
 	        }
-	       string[] dead_arry=null;
-	      dead_arry=data_in_arry[2].Split(","[0]);
+	       string[] dead_arry=data_in_arry[2].Split(","[0]);
 	      for (var j = 0; j < dead_arry.Length && j < dead_all.Length; j++) {
             int dead_value;
             if (int.TryParse(dead_arry[j],out dead_value)) {

@@ -17,7 +17,7 @@ public class back_manager : MonoBehaviour
 	{
 
 		yield return new WaitForSeconds(0.5F);
-		yield return (GameObject)Instantiate(back_all[user_data.back_id], Vector3.zero, back_all[user_data.back_id].transform.rotation);
+		yield return Instantiate(back_all[user_data.back_id], Vector3.zero, back_all[user_data.back_id].transform.rotation);
 		yield return new WaitForSeconds(1);
 		mask_effect.bright();
 	}

@@ -29,7 +29,6 @@ public class iap_ui : MonoBehaviour
 	{
 		Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
 		RaycastHit hit;
-		hit = default(RaycastHit);
 
 		if (Physics.Raycast(r, out hit, 100))
 		{

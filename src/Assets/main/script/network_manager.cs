@@ -114,9 +114,7 @@ public class network_manager : MonoBehaviour {
 
 		if ( uLink.Network.peerType == uLink.NetworkPeerType.Server || uLink.Network.peerType == uLink.NetworkPeerType.Client ){
 
-			int cost_coin;
-
-			cost_coin = (int)(-40 * (user_data.user_exp + 20.1f) / 20.1f);
+			int cost_coin = (int)(-40 * (user_data.user_exp + 20.1f) / 20.1f);
 			
 			WWWForm userForm = new WWWForm();
 			
