@@ -257,12 +257,9 @@ public class plane_info : MonoBehaviour
 										go_dead();
 									}
 								}
-								if (transform.position.y < -20
-									|| (transform.position.y > 500
-										|| (transform.position.x > 500
-											|| (transform.position.x < -500
-												|| (transform.position.z > 500
-													|| transform.position.z < -500)))))
+								if (transform.position.y < -20 || transform.position.y > 500
+									|| transform.position.x > 500 || transform.position.x < -500
+									|| transform.position.z > 500 || transform.position.z < -500)
 								{
 									if (!dead)
 									{
@@ -286,11 +283,9 @@ public class plane_info : MonoBehaviour
 				smork_hurt.particleEmitter.emit = false;
 			}
 		}
-		if (transform.position.y < -20
-			|| (transform.position.y > 500
-				|| (transform.position.x > 500
-					|| (transform.position.x < -500
-						|| (transform.position.z > 500 || transform.position.z < -500)))))
+		if (transform.position.y < -20 || transform.position.y > 500
+			|| transform.position.x > 500 || transform.position.x < -500
+			|| transform.position.z > 500 || transform.position.z < -500)
 		{
 			if (((uLink.NetworkView)GetComponent(typeof(uLink.NetworkView))).isMine || user_data.game_type == "mission")
 			{

@@ -261,7 +261,7 @@ public class in_game_ui : MonoBehaviour
 	{
 		if (count_in == 1) {
 			Vector3 mark_position = new Vector3 ();
-			mark_position.x = (kill_count - kill_count / 4 * 4) * 0.25f - 1.35f;
+			mark_position.x = kill_count % 4 * 0.25f - 1.35f;
 			mark_position.y = 0.8f - kill_count / 4 * 0.15f;
 			mark_position.z = 2;
 			GameObject new_mark = (GameObject)Instantiate (kill_mark, mark_position, kill_mark.transform.rotation);
